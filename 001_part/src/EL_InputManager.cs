@@ -108,12 +108,12 @@ public class EL_InputManager : EL_Singleton<EL_InputManager>
           sTouch.phase = TouchPhase.Moved;
         }
       }
-      else if ( sPreviousIsTouch && sPreviousTouch.phase != TouchPhase.Canceled )
+      else if ( sPreviousIsTouch && sPreviousTouch.phase != TouchPhase.Ended )
       {
-        // Lifting the finger is reported for one frame as Canceled with the last position; the
+        // Lifting the finger is reported for one frame as Ended with the last position; the
         // check on the previous phase stops it repeating.
         sIsTouch = true;
-        sTouch.phase = TouchPhase.Canceled;
+        sTouch.phase = TouchPhase.Ended;
         sTouch.position = sPreviousTouch.position;
         sTouch.deltaPosition = Vector2.zero;
       }

@@ -1,0 +1,15 @@
+/// <summary>
+/// Corner, edge or centre of the screen or of a quad.
+/// </summary>
+public enum EL_UIAnchor
+{
+  UPPER_LEFT,
+  UPPER_CENTER,
+  UPPER_RIGHT,
+  MIDDLE_LEFT,
+  MIDDLE_CENTER,
+  MIDDLE_RIGHT,
+  LOWER_LEFT,
+  LOWER_CENTER,
+  LOWER_RIGHT,
+}
