@@ -162,7 +162,7 @@ public class ScenarioController : MonoBehaviour
 
 		EL_InputManager.Touch aTouch = default(EL_InputManager.Touch);
 		// A finished touch closes the current text, and the next text set opens in the same frame.
-		if(mIsText && EL_InputManager.GetTouch(ref aTouch) && aTouch.phase == TouchPhase.Ended)
+		if(mIsText && EL_InputManager.GetTouch(out aTouch) && aTouch.phase == TouchPhase.Ended)
 		{
 			mIsText = false;
 			ScenarioName.SetActiveRecursively(false);

@@ -106,7 +106,7 @@ public class Title_GUI : MonoBehaviour
 
 		// フェード中でない時のみタッチ判定
 		EL_InputManager.Touch aTouch = new EL_InputManager.Touch();
-		if (EL_InputManager.GetTouch(ref aTouch)) {
+		if (EL_InputManager.GetTouch(out aTouch)) {
 			OnFadeFinish2();
 			// Turned off so that a second tap cannot start the load again.
 			this.enabled = false;

@@ -27,7 +27,8 @@ namespace UnityEngine
         public static bool IsQuit { get; private set; }
         public static string LoadedLevel { get; private set; } = "";
 
-        /// <summary>Empties the world: every object is destroyed; queues, scenes, input and clock start anew.</summary>
+        /// <summary>Empties the world, as a new start would: every object is destroyed; queues, scenes, resources, input,
+        /// clock and unsaved PlayerPrefs start anew.</summary>
         public static void Reset()
         {
             foreach (GameObject lObject in Objects.ToArray()) if (lObject.transform.parent is null) DestroyNow(lObject);
@@ -42,6 +43,8 @@ namespace UnityEngine
             LoadedLevel = "";
             Time.Reset();
             Input.Reset();
+            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+            Resources.sAssets.Clear();
             GUI.color = Color.white;
         }
 
@@ -104,10 +107,12 @@ namespace UnityEngine
         /// <summary>Runs the frames of the given seconds of game time, unpaced.</summary>
         public static void Run(float seconds) { Step(Mathf.CeilToInt(seconds / Time.deltaTime - 1e-3f)); }
 
+        /// <summary>OnApplicationQuit to every behaviour; PlayerPrefs are written, as the engine does on quit.</summary>
         internal static void Quit()
         {
             foreach (MonoBehaviour lBehaviour in Objects.SelectMany(o => o.mComponents).OfType<MonoBehaviour>().ToArray())
                 Call(lBehaviour, "OnApplicationQuit");
+            PlayerPrefs.Save();
             IsQuit = true;
         }
 

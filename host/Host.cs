@@ -1,0 +1,135 @@
+// The example host's command loop and screen printer. Commands: wait S, tap X Y, swipe X1 Y1 X2 Y2, click X Y,
+// key escape, pause, resume, press PATH, screen, quit. Points are screen coordinates, bottom-left origin.
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public class Host
+{
+    /// <summary>Frames a tap or a click holds, and frames run after its lift.</summary>
+    const int HOLD_FRAMES = 3;
+    const int SWIPE_FRAMES = 8;
+
+    readonly TextWriter mOutput;
+    readonly Stopwatch mClock = new Stopwatch();
+    long mFrames;
+
+    /// <summary>Frames are paced to real time (the game times wormholes and items with the clock).</summary>
+    public bool Paced;
+
+    public Host(TextWriter iOutput)
+    {
+        mOutput = iOutput;
+    }
+
+    public bool IsQuit { get { return Engine.IsQuit; } }
+
+    /// <summary>A new world with the scenes registered, starting at "Title".</summary>
+    public void Start()
+    {
+        Engine.Reset();
+        Scenes.Register();
+        Engine.LoadScene("Title");
+        mClock.Restart();
+        mFrames = 0;
+    }
+
+    public void Execute(string iLine)
+    {
+        string[] lWords = iLine.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (lWords.Length == 0 || lWords[0].StartsWith("#")) return;
+        Func<int, float> lNumber = i => float.Parse(lWords[i], CultureInfo.InvariantCulture);
+        switch (lWords[0])
+        {
+        case "wait": Frames(Mathf.CeilToInt(lNumber(1) / Time.deltaTime - 1e-3f)); break;
+        case "tap": Drag(new Vector2(lNumber(1), lNumber(2)), new Vector2(lNumber(1), lNumber(2)), HOLD_FRAMES); break;
+        case "swipe": Drag(new Vector2(lNumber(1), lNumber(2)), new Vector2(lNumber(3), lNumber(4)), SWIPE_FRAMES); break;
+        case "click":
+            Input.SetMouse(true, new Vector2(lNumber(1), lNumber(2)));
+            Frames(HOLD_FRAMES);
+            Input.SetMouse(false, new Vector2(lNumber(1), lNumber(2)));
+            Frames(HOLD_FRAMES);
+            break;
+        case "key":
+            Input.PressKey(KeyCode.Escape);
+            Frames(HOLD_FRAMES);
+            break;
+        case "pause": Engine.Pause(true); break;
+        case "resume": Engine.Pause(false); break;
+        case "press": Press(lWords.Length > 1 ? lWords[1] : ""); break;
+        case "screen": PrintScreen(); break;
+        case "quit": Application.Quit(); break;
+        default: mOutput.WriteLine("unknown command: " + lWords[0]); break;
+        }
+    }
+
+    void Frames(int iCount)
+    {
+        for (int i = 0; i < iCount && !IsQuit; i++)
+        {
+            Engine.Step();
+            mFrames++;
+            if (!Paced) continue;
+            long lAhead = (long)(mFrames * 1000 * Time.deltaTime) - mClock.ElapsedMilliseconds;
+            if (lAhead > 0) Thread.Sleep((int)lAhead);
+        }
+    }
+
+    /// <summary>The finger goes down at one point, moves to the other over the frames, and lifts.</summary>
+    void Drag(Vector2 iFrom, Vector2 iTo, int iFrames)
+    {
+        for (int i = 0; i <= iFrames; i++)
+        {
+            Input.SetTouch(true, iFrom + (iTo - iFrom) * ((float)i / iFrames));
+            Frames(1);
+        }
+        Input.SetTouch(false, iTo);
+        Frames(HOLD_FRAMES);
+    }
+
+    void Press(string iPath)
+    {
+        UIButton lButton = Object.FindObjectsOfType(typeof(UIButton)).Cast<UIButton>()
+            .FirstOrDefault(b => b.IsTouchable() && ("/" + PathOf(b.transform)).EndsWith("/" + iPath.Trim('/')));
+        if (lButton == null)
+        {
+            mOutput.WriteLine("no touchable button " + iPath);
+            return;
+        }
+        lButton.Press();
+        Frames(1);
+    }
+
+    static string PathOf(Transform iTransform)
+    {
+        return iTransform.parent == null ? iTransform.name : PathOf(iTransform.parent) + "/" + iTransform.name;
+    }
+
+    /// <summary>What a screen would show: open panels, shown texts, touchable buttons, the fade, sounds, tagged objects.</summary>
+    public void PrintScreen()
+    {
+        mOutput.WriteLine("== screen " + Application.loadedLevelName + string.Format(CultureInfo.InvariantCulture, " t={0:F1}s", Time.time));
+        foreach (UIPanel lPanel in Object.FindObjectsOfType(typeof(UIPanel)))
+            mOutput.WriteLine("panel: " + PathOf(lPanel.transform));
+        foreach (SpriteText lText in Object.FindObjectsOfType(typeof(SpriteText)))
+            if (!lText.IsHidden()) mOutput.WriteLine("text: " + lText.name + " = \"" + lText.Text + "\"");
+        foreach (UIButton lButton in Object.FindObjectsOfType(typeof(UIButton)))
+            if (lButton.IsTouchable()) mOutput.WriteLine("button: " + PathOf(lButton.transform));
+        foreach (Renderer lRenderer in Object.FindObjectsOfType(typeof(Renderer)))
+            if (lRenderer.enabled && lRenderer.sharedMaterial != null && lRenderer.sharedMaterial.mainTexture != null)
+                mOutput.WriteLine("picture: " + lRenderer.name + " shows " + lRenderer.sharedMaterial.mainTexture.name);
+        foreach (AudioSource lSource in Object.FindObjectsOfType(typeof(AudioSource)))
+            if (lSource.isPlaying && lSource.clip != null) mOutput.WriteLine("sound: " + lSource.name + " plays " + lSource.clip.name);
+        if (EL_Singleton<EL_ScreenFade>.GetInstance() != null)
+            mOutput.WriteLine("fade: " + (EL_ScreenFade.IsFading() ? "fading" : EL_Singleton<EL_ScreenFade>.GetInstance().enabled ? "covered" : "clear"));
+        var lTagged = Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.tag != "Untagged")
+            .GroupBy(t => t.tag).Select(g => g.Key + " x" + g.Count()).ToArray();
+        if (lTagged.Length > 0) mOutput.WriteLine("objects: " + string.Join(", ", lTagged));
+        mOutput.Flush();
+    }
+}
