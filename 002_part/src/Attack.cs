@@ -24,7 +24,7 @@ public class Attack : MonoBehaviour {
 
 		// Unless the player is transformed, a non-trash enemy only gets the rare-hit effect and
 		// does not react.
-		if( !controller.IsTrash() && ( Enemies.GetEnemyParam( controller.EnemyID ).Type != Enemy.TYPE.TRASH ) ) {
+		if( !controller.IsTrash() ) {
 			//変身後は撃破できてしまう.
 			if( !( ( PlayerParty.GetActivePlayer().GetCurrentTransformationSeconds() > 0 ) && PlayerParty.IsTransformedPlayer( PlayerParty.ActivePosition ) ) ) {
 				Transform hiteffect = (Transform)Instantiate( EL_Singleton< Enemies >.GetInstance().HitEffectRare, controller.transform.position, Quaternion.identity );	// 当たったエフェクトの生成.
@@ -41,7 +41,7 @@ public class Attack : MonoBehaviour {
 		}
 		
 		// The layer is changed before the reaction so later attacks no longer hit this enemy.
-		controller.gameObject.layer = (int)Game.Layer.BOMB_TARGET;					// 今後、当たり判定を検出しないレイヤーに変更する.
+		controller.gameObject.layer = (int)Game.Layer.ENEMY_DEAD;					// 今後、当たり判定を検出しないレイヤーに変更する.
 
 		// エネミーにリアクションを指示する.
 		EnemyState reaction = EnemyState.DEAD;

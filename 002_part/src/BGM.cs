@@ -54,7 +54,7 @@ public class BGM : EL_Singleton< BGM >
 		// Priority order is scenario, then super-rare enemy, then fever with a transformed player,
 		// then main.
 		GameObject[] SuperRareEnemies = GameObject.FindGameObjectsWithTag( "Enemy_SuperRare" );
-		int SuperRareEnemyCount = Enemies.GetEnemyControllerCount( SuperRareEnemies );
+		int SuperRareEnemyCount = Enemies.GetEnemyControllerCount( SuperRareEnemies, false );
 
 		// どのクリップを選ぶか?
 		bool IsScenario = EL_Singleton< GameManager >.GetInstance().IsScenario();

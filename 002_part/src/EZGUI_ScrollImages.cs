@@ -175,7 +175,7 @@ public class EZGUI_ScrollImages : MonoBehaviour {
 		// 入力情報
 		EL_InputManager.Touch touch = default(EL_InputManager.Touch);
 		// 押されていないなら
-		if (EL_InputManager.GetTouch(ref touch) == false) {
+		if (EL_InputManager.GetTouch(out touch) == false) {
 			// スクロールの停止
 			mFlickScroll.Enable = false;
 			if (mPosition.y < 0.0f) {

@@ -118,7 +118,7 @@ public class GameCamera : MonoBehaviour
 
 		//タッチ入力があるかどうか。
 		EL_InputManager.Touch touch = default(EL_InputManager.Touch);
-		if (EL_InputManager.GetTouch(ref touch)) {
+		if (EL_InputManager.GetTouch(out touch)) {
 			//まず開始時であれば、UIヒットかどうかを調べる。
 			if (touch.phase == TouchPhase.Began) {
 				//指が触れている座標のレイを作る。

@@ -120,7 +120,7 @@ public class Menu_Debug : EZGUI_Menu {
 	/// </summary>
 	/// <param name="iButton">押されたボタン</param>
 	public override void OnButtonPressed(EZGUI_Button iButton) {
-		if (iButton.SystemButtonID != EZGUI_Button.SystemButton.NONE) {
+		if (iButton.SystemButtonID != EZGUI_Button.SystemID.NONE) {
 			base.OnButtonPressed(iButton);
 			return;
 		}

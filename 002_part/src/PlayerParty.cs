@@ -467,7 +467,7 @@ public class PlayerParty : EL_Singleton<PlayerParty>
 		}
 		
 		EL_InputManager.Touch lTouch = default(EL_InputManager.Touch);
-		if(EL_InputManager.GetTouch(ref lTouch) && (lTouch.phase == TouchPhase.Began))
+		if(EL_InputManager.GetTouch(out lTouch) && (lTouch.phase == TouchPhase.Began))
 		{
 			// クリックポジション情報
 			Ray lRay = EL_Singleton<GameManager>.GetInstance().GetMainCamera().ScreenPointToRay(Input.mousePosition);

@@ -166,7 +166,7 @@ public class PurchaseManager : EL_XMLImportSingleton<PurchaseManager>
 		
 		string aProductID = null;
 		//	支払い完了
-		if(aInformation.GetStatus() == EL_Purchase.STATUS_SUCCESS_PAYMENT)
+		if(aInformation.GetStatus() == EL_PurchaseInformation.STATUS_SUCCEEDED)
 		{
 			// No null check here, so a successful payment for an unregistered product ID throws
 			// before it is dequeued.
@@ -194,8 +194,8 @@ public class PurchaseManager : EL_XMLImportSingleton<PurchaseManager>
 			}
 		}
 		//	支払い払い戻し
-		else if(	aInformation.GetStatus() == EL_Purchase.STATUS_READ_ERROR_PAYMENT ||
-		          	aInformation.GetStatus() == EL_Purchase.STATUS_REFUND_PAYMENT)
+		else if(	aInformation.GetStatus() == EL_PurchaseInformation.STATUS_CANCEL_REFUNDED ||
+		          	aInformation.GetStatus() == EL_PurchaseInformation.STATUS_REFUNDED)
 		{
 			Product aProduct = GetProduct(aInformation.GetProductID());
 			if(aProduct != null)
@@ -241,18 +241,18 @@ public class PurchaseManager : EL_XMLImportSingleton<PurchaseManager>
 		// frame.
 		switch(aInformation.GetStatus())
 		{
-		case EL_Purchase.STATUS_SUCCESS_PAYMENT:
+		case EL_PurchaseInformation.STATUS_SUCCEEDED:
 			if(GetProduct(aInformation.GetProductID()) != null)
 				aMessageKey = string.Format(GameStrings.GetString("Message_PurchaseSucceededFormat"),GetProduct(aInformation.GetProductID()).Name);
 			break;
-		case EL_Purchase.STATUS_CANCEL_PAYMENT:
+		case EL_PurchaseInformation.STATUS_CANCELLED:
 			aMessageKey = GameStrings.GetString("Message_PurchaseCancelled");
 			break;
-		case EL_Purchase.STATUS_REFUND_PAYMENT:
+		case EL_PurchaseInformation.STATUS_REFUNDED:
 			if(GetProduct(aInformation.GetProductID()) != null)
 				aMessageKey = string.Format(GameStrings.GetString("Message_PurchaseRefundedFormat"),GetProduct(aInformation.GetProductID()).Name);
 			break;
-		case EL_Purchase.STATUS_FAILED_PAYMENT:
+		case EL_PurchaseInformation.STATUS_FAILED:
 			aMessageKey = GameStrings.GetString("Message_PurchaseFailed");
 			break;
 		}

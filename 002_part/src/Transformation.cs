@@ -97,7 +97,7 @@ public class Transformation : MonoBehaviour
 				EL_InputManager.Touch aTouch = new EL_InputManager.Touch();
 				// Only a tap that ends after the animation has finished closes the cut-in.
 				if (mAnimation.isPlaying == false &&
-					EL_InputManager.GetTouch(ref aTouch) &&
+					EL_InputManager.GetTouch(out aTouch) &&
 					aTouch.phase == TouchPhase.Ended) {
 					// バトルシーンに戻る
 					EL_ScreenFade.Fade(false);

@@ -275,7 +275,7 @@ public class Tutorial : EL_Singleton<Tutorial> {
 		EL_InputManager.Touch tTouch = new EL_InputManager.Touch();
 		// A tap counts only when a Began was seen before the Ended, so a touch that began during
 		// the interval does not advance a step.
-		if (EL_InputManager.GetTouch(ref tTouch)) {
+		if (EL_InputManager.GetTouch(out tTouch)) {
 			if (mIsTouchBegan && tTouch.phase == TouchPhase.Ended) {
 				mIsTouch = true;
 				mIsTouchBegan = false;

@@ -11,7 +11,25 @@ public struct POINTER_INFO
 public class SpriteRoot : MonoBehaviour
 {
     public Color color = Color.white;
+    public float width = 1f, height = 1f;
+    public Vector3 offset;
+    Rect mUVs = new Rect(0, 0, 1, 1);
     bool mIsHidden;
+
+    public bool Started { get; private set; }
+    protected virtual void Start() { Started = true; }
+
+    public void SetSize(float w, float h) { width = w; height = h; }
+    public void SetOffset(Vector3 o) { offset = o; }
+    /// <summary>The quad's corners: top-left, bottom-left, top-right, bottom-right.</summary>
+    public Vector3[] GetVertices()
+    {
+        Vector3 lHalf = new Vector3(width * 0.5f, height * 0.5f);
+        return new[] { offset + new Vector3(-lHalf.x, lHalf.y), offset - lHalf, offset + lHalf, offset + new Vector3(lHalf.x, -lHalf.y) };
+    }
+    public Rect GetUVs() { return mUVs; }
+    public void SetUVs(Rect uv) { mUVs = uv; }
+    public void UpdateUVs() { }
 
     public virtual void Hide(bool tf) { mIsHidden = tf; }
     public bool IsHidden() { return mIsHidden; }
@@ -60,6 +78,7 @@ public class SpriteText : MonoBehaviour
     bool mIsHidden;
 
     public string Text { get { return text; } set { text = value; } }
+    public Color Color { get { return color; } set { color = value; } }
     public void Hide(bool tf) { mIsHidden = tf; }
     public bool IsHidden() { return mIsHidden; }
     public void SetColor(Color c) { color = c; }
@@ -93,6 +112,7 @@ public abstract class UIPanelBase : MonoBehaviour
 {
     public delegate void TransitionCompleteDelegate(UIPanelBase panel, EZTransition transition);
 
+    public bool controlIsEnabled = true;
     readonly EZTransition[] mTransitions = new EZTransition[4];
     TransitionCompleteDelegate mTempDelegates;
 

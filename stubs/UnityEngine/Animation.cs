@@ -13,6 +13,12 @@ namespace UnityEngine
     {
         public float length;
         public WrapMode wrapMode;
+
+        /// <summary>Curves animate nothing here; a curve past the clip's end makes the clip longer.</summary>
+        public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve)
+        {
+            if (curve.keys.Length > 0) length = Mathf.Max(length, curve.keys[curve.keys.Length - 1].time);
+        }
     }
 
     public class AnimationState

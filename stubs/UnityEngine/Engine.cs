@@ -85,6 +85,7 @@ namespace UnityEngine
             Input.BeginFrame();
             CallStarts();
             Broadcast("FixedUpdate");
+            Physics.Step();
             CallStarts();
             Broadcast("Update");
             RunInvokes();

@@ -67,12 +67,15 @@ namespace UnityEngine
             float d = a.magnitude * b.magnitude;
             return d < 1e-10f ? 0 : Mathf.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
         }
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime)
+        /// <summary>Each axis smoothed on its own; the step is then cut to maxSpeed x smoothTime.</summary>
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime, float maxSpeed = Mathf.Infinity)
         {
-            return new Vector3(Mathf.SmoothDamp(current.x, target.x, ref velocity.x, smoothTime),
-                               Mathf.SmoothDamp(current.y, target.y, ref velocity.y, smoothTime),
-                               Mathf.SmoothDamp(current.z, target.z, ref velocity.z, smoothTime));
+            Vector3 lTarget = current + Vector3.ClampMagnitude(target - current, maxSpeed * smoothTime);
+            return new Vector3(Mathf.SmoothDamp(current.x, lTarget.x, ref velocity.x, smoothTime),
+                               Mathf.SmoothDamp(current.y, lTarget.y, ref velocity.y, smoothTime),
+                               Mathf.SmoothDamp(current.z, lTarget.z, ref velocity.z, smoothTime));
         }
+        public static Vector3 ClampMagnitude(Vector3 v, float maxLength) { return v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v; }
         public override bool Equals(object o) { return o is Vector3 && this == (Vector3)o; }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
         public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
@@ -197,6 +200,7 @@ namespace UnityEngine
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
+        public static float Tan(float f) { return (float)Math.Tan(f); }
         public static float Asin(float f) { return (float)Math.Asin(f); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }

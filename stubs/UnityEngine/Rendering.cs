@@ -32,6 +32,17 @@ namespace UnityEngine
             }
         }
         public static Camera mainCamera { get { return main; } }
+
+        /// <summary>The ray from the camera through a screen point (bottom-left origin), perspective or orthographic.</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            float lAspect = (float)Screen.width / Screen.height;
+            float lX = position.x / Screen.width * 2f - 1f, lY = position.y / Screen.height * 2f - 1f;
+            if (orthographic)
+                return new Ray(transform.position + transform.right * (lX * orthographicSize * lAspect) + transform.up * (lY * orthographicSize), transform.forward);
+            float lHalf = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            return new Ray(transform.position, transform.forward + transform.right * (lX * lHalf * lAspect) + transform.up * (lY * lHalf));
+        }
     }
 
     public class Shader : Object
@@ -75,6 +86,8 @@ namespace UnityEngine
             set { sharedMaterial = value; }
         }
         public Material[] materials { get { return mMaterials; } set { mMaterials = value; } }
+        /// <summary>No meshes ship: the unit box around the object, in world space.</summary>
+        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -155,6 +168,15 @@ namespace UnityEngine
 
         public static void DrawTexture(Rect position, Texture image) { }
         public static bool Button(Rect position, string text) { return Clicked(position); }
+        /// <summary>A grid of buttons, xCount a row; a click on one selects it.</summary>
+        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount)
+        {
+            int lRows = (texts.Length + xCount - 1) / xCount;
+            float lWidth = position.width / xCount, lHeight = position.height / lRows;
+            for (int i = 0; i < texts.Length; i++)
+                if (Clicked(new Rect(position.x + i % xCount * lWidth, position.y + i / xCount * lHeight, lWidth, lHeight))) return i;
+            return selected;
+        }
 
         static bool Clicked(Rect position)
         {

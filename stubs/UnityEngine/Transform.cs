@@ -38,6 +38,7 @@ namespace UnityEngine
 
         public Transform root { get { return mParent is null ? this : mParent.root; } }
         public int childCount { get { return mChildren.Count; } }
+        public int GetChildCount() { return mChildren.Count; }
         public Transform GetChild(int index) { return mChildren[index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(mChildren).GetEnumerator(); }
         internal List<Transform> Children { get { return mChildren; } }
@@ -95,6 +96,7 @@ namespace UnityEngine
         public void Translate(Vector3 translation) { localPosition += localRotation * translation; }
         public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+        public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
