@@ -1,4 +1,6 @@
 using UnityEngine;
+using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
@@ -30,12 +32,34 @@ public static class EL_XMLImportUtility
 			if (lField == null)
 				continue;
 
-			XmlSerializer lSerializer = new XmlSerializer(lField.FieldType, new XmlRootAttribute(lNode.Name));
+			XmlAttributeOverrides lOverrides = new XmlAttributeOverrides();
+			IgnoreReadOnlyProperties(lField.FieldType, lOverrides, new HashSet<Type>());
+			XmlSerializer lSerializer = new XmlSerializer(lField.FieldType, lOverrides, null, new XmlRootAttribute(lNode.Name), null);
 			using (XmlNodeReader lReader = new XmlNodeReader(lNode))
 			{
 				lField.SetValue(iObject, lSerializer.Deserialize(lReader));
 			}
 		}
+	}
+	
+	/// <summary>
+	/// Public properties without a public setter (runtime state such as a player's experience) are not data:
+	/// the serializer is told to skip them, in the type and in every type its fields hold.
+	/// </summary>
+	private static void IgnoreReadOnlyProperties(Type iType, XmlAttributeOverrides iOverrides, HashSet<Type> iVisited)
+	{
+		if (iType.IsArray)
+			iType = iType.GetElementType();
+		if (iType.IsPrimitive || iType == typeof(string) || !iVisited.Add(iType))
+			return;
+
+		foreach (PropertyInfo lProperty in iType.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+		{
+			if (lProperty.GetSetMethod() == null)
+				iOverrides.Add(iType, lProperty.Name, new XmlAttributes { XmlIgnore = true });
+		}
+		foreach (FieldInfo lField in iType.GetFields(BindingFlags.Instance | BindingFlags.Public))
+			IgnoreReadOnlyProperties(lField.FieldType, iOverrides, iVisited);
 	}
 	
 	public static void Export(object iObject)
