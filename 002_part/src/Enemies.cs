@@ -238,6 +238,8 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 			EnemyController enemyController = EnemyControllers[i];
 			if( enemyController == null ){ continue; }
 			if( !enemyController.IsTrash() || IsTrashID( enemyController.OriginalID ) ){ continue; }
+			// A monster born weak has no original (-1) and nothing to revive to, as IsExistRevivalTarget skips it.
+			if( GetEnemyParam( enemyController.OriginalID ) == null ){ continue; }
 			targetMonsters.Add( enemyController );
 		}
 		

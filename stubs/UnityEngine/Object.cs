@@ -40,10 +40,14 @@ namespace UnityEngine
         {
             return Engine.Instantiate(original, Tuple.Create(position, rotation));
         }
+        /// <summary>The array is of the asked type, so callers may cast it.</summary>
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Engine.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.mComponents)
-                .Where(c => type.IsInstanceOfType(c)).Cast<Object>().ToArray();
+            Component[] lFound = Engine.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.mComponents)
+                .Where(c => type.IsInstanceOfType(c) && !c.mDestroyed).ToArray();
+            var lResult = (Object[])Array.CreateInstance(type, lFound.Length);
+            Array.Copy(lFound, lResult, lFound.Length);
+            return lResult;
         }
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
     }
