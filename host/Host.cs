@@ -33,6 +33,8 @@ public class Host
     public void Start()
     {
         Engine.Reset();
+        // Seeded, so that a command file replays the same monsters at the same places.
+        UnityEngine.Random.seed = 1;
         Scenes.Register();
         Engine.LoadScene("Title");
         mClock.Restart();
@@ -105,12 +107,25 @@ public class Host
         Frames(1);
     }
 
+    /// <summary>Where the main camera shows a world point, in screen coordinates (bottom-left origin).</summary>
+    static string ScreenPoint(Vector3 iWorld)
+    {
+        Camera lCamera = Camera.main;
+        Vector3 lLocal = Quaternion.Inverse(lCamera.transform.rotation) * (iWorld - lCamera.transform.position);
+        float lHalf = Mathf.Tan(lCamera.fieldOfView * 0.5f * Mathf.Deg2Rad) * lLocal.z;
+        return string.Format(CultureInfo.InvariantCulture, "{0:F0} {1:F0}",
+            (lLocal.x / (lHalf * Screen.width / Screen.height) + 1) * 0.5f * Screen.width, (lLocal.y / lHalf + 1) * 0.5f * Screen.height);
+    }
+
     static string PathOf(Transform iTransform)
     {
         return iTransform.parent == null ? iTransform.name : PathOf(iTransform.parent) + "/" + iTransform.name;
     }
 
-    /// <summary>What a screen would show: open panels, shown texts, touchable buttons, the fade, sounds, tagged objects.</summary>
+    /// <summary>
+    /// What a screen would show: open panels, shown texts, touchable buttons (those that call a method), numbers,
+    /// pictures, playing sounds, the fade, and tagged objects.
+    /// </summary>
     public void PrintScreen()
     {
         mOutput.WriteLine("== screen " + Application.loadedLevelName + string.Format(CultureInfo.InvariantCulture, " t={0:F1}s", Time.time));
@@ -119,7 +134,13 @@ public class Host
         foreach (SpriteText lText in Object.FindObjectsOfType(typeof(SpriteText)))
             if (!lText.IsHidden()) mOutput.WriteLine("text: " + lText.name + " = \"" + lText.Text + "\"");
         foreach (UIButton lButton in Object.FindObjectsOfType(typeof(UIButton)))
-            if (lButton.IsTouchable()) mOutput.WriteLine("button: " + PathOf(lButton.transform));
+            if (lButton.IsTouchable() && lButton.scriptWithMethodToInvoke != null) mOutput.WriteLine("button: " + PathOf(lButton.transform));
+        foreach (UI_Numbers lNumbers in Object.FindObjectsOfType(typeof(UI_Numbers)))
+        {
+            string lDigits = string.Concat(lNumbers.Locators.Where(l => l.gameObject.activeInHierarchy)
+                .SelectMany(l => l.Cast<Transform>()).Select(d => d.name.Replace("(Clone)", "")));
+            if (lDigits.Length > 0) mOutput.WriteLine("number: " + PathOf(lNumbers.transform) + " = " + lDigits);
+        }
         foreach (Renderer lRenderer in Object.FindObjectsOfType(typeof(Renderer)))
             if (lRenderer.enabled && lRenderer.sharedMaterial != null && lRenderer.sharedMaterial.mainTexture != null)
                 mOutput.WriteLine("picture: " + lRenderer.name + " shows " + lRenderer.sharedMaterial.mainTexture.name);
@@ -127,9 +148,11 @@ public class Host
             if (lSource.isPlaying && lSource.clip != null) mOutput.WriteLine("sound: " + lSource.name + " plays " + lSource.clip.name);
         if (EL_Singleton<EL_ScreenFade>.GetInstance() != null)
             mOutput.WriteLine("fade: " + (EL_ScreenFade.IsFading() ? "fading" : EL_Singleton<EL_ScreenFade>.GetInstance().enabled ? "covered" : "clear"));
-        var lTagged = Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.tag != "Untagged")
+        var lTagged = Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.tag != "Untagged" && (t.parent == null || t.parent.tag != t.tag))
             .GroupBy(t => t.tag).Select(g => g.Key + " x" + g.Count()).ToArray();
         if (lTagged.Length > 0) mOutput.WriteLine("objects: " + string.Join(", ", lTagged));
+        foreach (EnemyController lEnemy in Object.FindObjectsOfType(typeof(EnemyController)))
+            mOutput.WriteLine("monster: " + Enemies.GetEnemyParam(lEnemy.EnemyID).Name + " " + lEnemy.GetFSMState() + " at " + ScreenPoint(lEnemy.transform.position));
         mOutput.Flush();
     }
 }

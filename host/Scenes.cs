@@ -2,6 +2,7 @@
 // singleton on its own object, in an order where what an Awake reads already exists. Pictures are blank.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -9,6 +10,7 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.RegisterScene("Title", BuildTitle);
+        Engine.RegisterScene("Main", BuildMain);
     }
 
     //------------------------------------------------------------------------------
@@ -115,7 +117,24 @@ public static partial class Scenes
         Add<Camera>(Obj("Main Camera")).tag = "MainCamera";
         Singleton<EL_ScreenFade>(f => { f.FadeOutAwake = true; f.FadeSeconds = 0.5f; });
         Singleton<EL_InputManager>();
-        Singleton<SE>(s => { s.ButtonSound = Clip("Button", 0.2f); Add<AudioSource>(s.gameObject); });
+        Singleton<SE>(s =>
+        {
+            Add<AudioSource>(s.gameObject);
+            s.ButtonSound = Clip("Button", 0.2f);
+            s.CrystalGetSound = Clip("CrystalGet", 0.2f);
+            s.LevelUpSound = Clip("LevelUp", 0.5f);
+            s.TransformationExecuteSound = Clip("TransformationExecute", 0.5f);
+            s.TransformationReadySound = Clip("TransformationReady", 0.5f);
+            s.TransformationEndSound = Clip("TransformationEnd", 0.5f);
+            s.RareupCrystalSound = Clip("RareupCrystal", 0.5f);
+            s.TransportNomalSound = Clip("TransportNomal", 0.5f);
+            s.TransportRareSound = Clip("TransportRare", 0.5f);
+            s.CrystalGetSoundSpan = s.MagicSoundSpan = s.TransportSoundSpan = 0.1f;
+            // Grouped by element in blocks of six ranks, as SetMagicSound searches them.
+            s.MagicSounds = (from ELEMENT_TYPE e in Enum.GetValues(typeof(ELEMENT_TYPE))
+                             from ELEMENT_RANK r in Enum.GetValues(typeof(ELEMENT_RANK))
+                             select new SE.MagicSound { ElementType = e, ElementRank = r, Sound = Clip("Magic_" + e + "_" + r, 0.3f) }).ToArray();
+        });
         XmlSingleton<Scenarios>();
         Singleton<ScenarioImages>(i => i.ImageParams = new ScenarioImages.ImageParam[0]);
     }

@@ -52,18 +52,30 @@ public class TitleTests : HostTest
         Assert.False(Scenarios.IsScenario());
     }
 
+    /// <summary>A tap, frame by frame, until the level changes; true when the Loading object showed before it did.</summary>
+    static bool TapShowsLoadingBeforeMain()
+    {
+        bool lLoading = false;
+        Input.SetTouch(true, new Vector2(240, 400));
+        for (int i = 0; i < 10 && Application.loadedLevelName == "Title"; i++)
+        {
+            Engine.Step();
+            Input.SetTouch(false, Vector2.zero);
+            GameObject lObject = GameObject.Find("LoadingText");
+            lLoading |= lObject != null && lObject.GetComponent<SpriteText>().Text == "Now loading";
+        }
+        return lLoading;
+    }
+
     [Fact]
-    public void TapAfterTheStoryShowsLoadingAndAsksForMain()
+    public void TapAfterTheStoryShowsLoadingAndStartsMain()
     {
         Run("wait 2", "tap 240 400", "tap 240 400", "wait 1.5", "tap 240 400", "tap 240 400", "wait 2");
 
-        string lLoading = Run("tap 240 400", "screen");
-        Assert.Contains("text: LoadingText = \"Now loading\"", lLoading);
-        Assert.DoesNotContain("TouchToBegin", lLoading);
-        Assert.Contains(Engine.Log, l => l.Contains("Level 'Main' couldn't be loaded"));
+        Assert.True(TapShowsLoadingBeforeMain());
+        Assert.Equal("Main", Application.loadedLevelName);
         Assert.Equal(1, PlayerPrefs.GetInt("PrologueReaded"));
-        Assert.False(mHost.IsQuit);
-        Assert.Contains("== screen Title", Run("wait 1", "screen"));
+        Assert.Contains("== screen Main", Run("wait 1", "screen"));
     }
 
     [Fact]
@@ -78,8 +90,7 @@ public class TitleTests : HostTest
         Assert.Contains("fade: clear", lTitle);
         Assert.DoesNotContain("text: Text", lTitle);
 
-        Assert.Contains("LoadingText", Run("tap 240 400", "screen"));
-        Assert.Contains(Engine.Log, l => l.Contains("Level 'Main'"));
+        Assert.True(TapShowsLoadingBeforeMain());
     }
 
     [Fact]

@@ -55,9 +55,12 @@ namespace UnityEngine
                 sTouch.deltaPosition = Vector2.zero;
             }
             else sTouchDown = false;
-            sMouseDown = sHostMouse && !sMouse;
-            sMouseUp = !sHostMouse && sMouse;
-            sMouse = sHostMouse;
+            // As on the phone, the finger also drives the mouse.
+            bool lMouse = sHostMouse || sHostTouch;
+            if (sHostTouch) sMousePosition = sHostTouchPosition;
+            sMouseDown = lMouse && !sMouse;
+            sMouseUp = !lMouse && sMouse;
+            sMouse = lMouse;
             sKey = sHostKey;
             sHostKey = KeyCode.None;
         }

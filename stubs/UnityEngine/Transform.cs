@@ -88,7 +88,13 @@ namespace UnityEngine
         {
             Vector3 lLocal = mParent is null ? p : mParent.InverseTransformPoint(p);
             Vector3 lUnrotated = Quaternion.Inverse(localRotation) * (lLocal - localPosition);
-            return new Vector3(lUnrotated.x / localScale.x, lUnrotated.y / localScale.y, lUnrotated.z / localScale.z);
+            return new Vector3(Divide(lUnrotated.x, localScale.x), Divide(lUnrotated.y, localScale.y), Divide(lUnrotated.z, localScale.z));
+        }
+
+        /// <summary>A zero scale maps every point to the origin; there is no inverse, so 0 stands for it.</summary>
+        static float Divide(float value, float scale)
+        {
+            return scale == 0f ? 0f : value / scale;
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
