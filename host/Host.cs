@@ -108,13 +108,18 @@ public class Host
     }
 
     /// <summary>Where the main camera shows a world point, in screen coordinates (bottom-left origin).</summary>
-    static string ScreenPoint(Vector3 iWorld)
+    public static Vector2 ScreenPoint(Vector3 iWorld)
     {
         Camera lCamera = Camera.main;
         Vector3 lLocal = Quaternion.Inverse(lCamera.transform.rotation) * (iWorld - lCamera.transform.position);
         float lHalf = Mathf.Tan(lCamera.fieldOfView * 0.5f * Mathf.Deg2Rad) * lLocal.z;
-        return string.Format(CultureInfo.InvariantCulture, "{0:F0} {1:F0}",
-            (lLocal.x / (lHalf * Screen.width / Screen.height) + 1) * 0.5f * Screen.width, (lLocal.y / lHalf + 1) * 0.5f * Screen.height);
+        return new Vector2((lLocal.x / (lHalf * Screen.width / Screen.height) + 1) * 0.5f * Screen.width, (lLocal.y / lHalf + 1) * 0.5f * Screen.height);
+    }
+
+    static string Point(Vector3 iWorld)
+    {
+        Vector2 lPoint = ScreenPoint(iWorld);
+        return string.Format(CultureInfo.InvariantCulture, "{0:F0} {1:F0}", lPoint.x, lPoint.y);
     }
 
     static string PathOf(Transform iTransform)
@@ -151,8 +156,18 @@ public class Host
         var lTagged = Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.tag != "Untagged" && (t.parent == null || t.parent.tag != t.tag))
             .GroupBy(t => t.tag).Select(g => g.Key + " x" + g.Count()).ToArray();
         if (lTagged.Length > 0) mOutput.WriteLine("objects: " + string.Join(", ", lTagged));
+        foreach (UIProgressBar lBar in Object.FindObjectsOfType(typeof(UIProgressBar)))
+            if (!lBar.IsHidden()) mOutput.WriteLine(string.Format(CultureInfo.InvariantCulture, "gauge: {0} = {1:F2}", PathOf(lBar.transform), lBar.Value));
+        if (EL_Singleton<PlayerParty>.GetInstance() != null)
+            foreach (PlayerParty.PositionID lPosition in PlayerParty.PartyPositions)
+            {
+                Player lPlayer = PlayerParty.PartyPlayers[lPosition];
+                if (lPlayer != null)
+                    mOutput.WriteLine("party: " + lPosition + " " + lPlayer.Name + " " + lPlayer.CurrentElementRank + " " + lPlayer.GetTransformState()
+                        + (PlayerParty.ActivePosition == lPosition ? " active" : "") + " at " + Point(PlayerParty.GetPartyLocatorPosition(lPosition) + Vector3.up * 0.75f));
+            }
         foreach (EnemyController lEnemy in Object.FindObjectsOfType(typeof(EnemyController)))
-            mOutput.WriteLine("monster: " + Enemies.GetEnemyParam(lEnemy.EnemyID).Name + " " + lEnemy.GetFSMState() + " at " + ScreenPoint(lEnemy.transform.position));
+            mOutput.WriteLine("monster: " + Enemies.GetEnemyParam(lEnemy.EnemyID).Name + " " + lEnemy.GetFSMState() + " at " + Point(lEnemy.transform.position));
         mOutput.Flush();
     }
 }

@@ -209,6 +209,8 @@ public static partial class Scenes
             b.BG_Locator_Lower = Obj("BG_Locator_Lower", b).transform;
         });
         XmlSingleton<PurchaseManager>(p => p.Dialog = lManager.Dialog);
+        // No layout ships: the GUI's colliders stand aside, where no tap on the field reaches them (press works).
+        lGUI.transform.position = new Vector3(10000, 0, 0);
         lGUI.SetActive(true);
         Singleton<GameData>(d => d.AutoSaveSpan = 30);
     }
@@ -313,7 +315,7 @@ public static partial class Scenes
         iEnemies.RevivalEffect = Effect("RevivalEffect").gameObject;
         iEnemies.PointCrystal = Prefab("PointCrystal", c => Add<Crystal>(c, p =>
         {
-            p.PointGetEffect = Effect("PointGetEffect");
+            p.PointGetEffect = Prefab("PointGetEffect", null).transform;
             p.MaxSpead = 20;
             p.Acceleration = 2;
             p.WaitSeconds = 0.3f;
@@ -329,7 +331,7 @@ public static partial class Scenes
         Func<int, double, double, WormHole> lWormHole = (id, seconds, span) => new WormHole
         {
             ID = id, AvailableSeconds = seconds, GenerateParSeconds = span, GenerateSpeed = 1, TrashSeconds = 120,
-            Crystal = Prefab("Crystal_" + id, c => { Add<MeshFilter>(c); Add<MeshRenderer>(c, r => r.sharedMaterial = Mat("Crystal_" + id)); }),
+            Crystal = Prefab("Crystal_" + id, c => Add<MeshRenderer>(c, r => r.sharedMaterial = new Material(Mat("Crystal")) { mainTexture = new Texture2D(1, 1) { name = "Crystal_" + id } })),
         };
         Singleton<WormHoles>(w =>
         {
@@ -405,7 +407,6 @@ public static partial class Scenes
             Func<string, Transform> lLoveAdvances = n => Prefab(n, l =>
             {
                 GameObject lButton = UI("Button_LoveAdvances", l);
-                Add<BoxCollider>(lButton);
                 Add<UIButton>(lButton);
                 Add<LoveAdvances>(lButton, a => a.DelaySeconds = 1);
             }).transform;
@@ -414,6 +415,7 @@ public static partial class Scenes
             u.PartyScreenPositions = new[] { new Vector3(-150, -250, 0), new Vector3(0, -250, 0), new Vector3(150, -250, 0) };
             u.LoveAdvancesEnemyPosition = new Vector3(0, 100, 0);
         });
+        lRoot.transform.position = new Vector3(10000, 0, 0);
         lRoot.SetActive(true);
     }
 
