@@ -142,7 +142,7 @@ public class Host
             if (lButton.IsTouchable() && lButton.scriptWithMethodToInvoke != null) mOutput.WriteLine("button: " + PathOf(lButton.transform));
         foreach (UI_Numbers lNumbers in Object.FindObjectsOfType(typeof(UI_Numbers)))
         {
-            string lDigits = string.Concat(lNumbers.Locators.Where(l => l.gameObject.activeInHierarchy)
+            string lDigits = string.Concat(lNumbers.Locators.Where(l => l.gameObject.activeInHierarchy).OrderBy(l => l.localPosition.x)
                 .SelectMany(l => l.Cast<Transform>()).Select(d => d.name.Replace("(Clone)", "")));
             if (lDigits.Length > 0) mOutput.WriteLine("number: " + PathOf(lNumbers.transform) + " = " + lDigits);
         }

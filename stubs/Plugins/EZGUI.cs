@@ -113,6 +113,8 @@ public abstract class UIPanelBase : MonoBehaviour
     public delegate void TransitionCompleteDelegate(UIPanelBase panel, EZTransition transition);
 
     public bool controlIsEnabled = true;
+    /// <summary>When set, a bring-in activates every child too, and the end of a dismiss deactivates them all.</summary>
+    public bool deactivateAllOnDismiss;
     readonly EZTransition[] mTransitions = new EZTransition[4];
     TransitionCompleteDelegate mTempDelegates;
 
@@ -123,10 +125,11 @@ public abstract class UIPanelBase : MonoBehaviour
         return mTransitions[lIndex];
     }
 
-    /// <summary>Activates the panel and starts its bring-in transition.</summary>
+    /// <summary>Activates the panel (and its children, with deactivateAllOnDismiss) and starts its bring-in transition.</summary>
     public void BringIn()
     {
-        gameObject.SetActive(true);
+        if (deactivateAllOnDismiss) gameObject.SetActiveRecursively(true);
+        else gameObject.SetActive(true);
         Begin(UIPanelManager.SHOW_MODE.BringInForward);
     }
 
@@ -149,7 +152,11 @@ public abstract class UIPanelBase : MonoBehaviour
 
     internal void TransitionEnded(EZTransition transition)
     {
-        if (transition == GetTransition(UIPanelManager.SHOW_MODE.DismissForward)) gameObject.SetActive(false);
+        if (transition == GetTransition(UIPanelManager.SHOW_MODE.DismissForward))
+        {
+            if (deactivateAllOnDismiss) gameObject.SetActiveRecursively(false);
+            else gameObject.SetActive(false);
+        }
         TransitionCompleteDelegate lDelegates = mTempDelegates;
         mTempDelegates = null;
         if (lDelegates != null) lDelegates(this, transition);
