@@ -129,7 +129,8 @@ public class Host
 
     /// <summary>
     /// What a screen would show: open panels, shown texts, touchable buttons (those that call a method), numbers,
-    /// pictures, playing sounds, the fade, and tagged objects.
+    /// pictures, sounds (playing, and those played once since the last screen), the fade, gauges, the party, monsters
+    /// and tagged objects.
     /// </summary>
     public void PrintScreen()
     {
@@ -150,7 +151,11 @@ public class Host
             if (lRenderer.enabled && lRenderer.sharedMaterial != null && lRenderer.sharedMaterial.mainTexture != null)
                 mOutput.WriteLine("picture: " + lRenderer.name + " shows " + lRenderer.sharedMaterial.mainTexture.name);
         foreach (AudioSource lSource in Object.FindObjectsOfType(typeof(AudioSource)))
+        {
             if (lSource.isPlaying && lSource.clip != null) mOutput.WriteLine("sound: " + lSource.name + " plays " + lSource.clip.name);
+            if (lSource.OneShots.Count > 0) mOutput.WriteLine("sounds: " + lSource.name + " played " + string.Join(", ", lSource.OneShots.Select(c => c.name)));
+            lSource.OneShots.Clear();
+        }
         if (EL_Singleton<EL_ScreenFade>.GetInstance() != null)
             mOutput.WriteLine("fade: " + (EL_ScreenFade.IsFading() ? "fading" : EL_Singleton<EL_ScreenFade>.GetInstance().enabled ? "covered" : "clear"));
         var lTagged = Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.tag != "Untagged" && (t.parent == null || t.parent.tag != t.tag))

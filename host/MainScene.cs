@@ -40,6 +40,12 @@ public static partial class Scenes
         }, iPath).transform;
     }
 
+    /// <summary>A material whose blank picture carries a name, so that the screen tells which one shows.</summary>
+    static Material Shown(string iName)
+    {
+        return new Material(Mat(iName)) { mainTexture = new Texture2D(1, 1) { name = iName } };
+    }
+
     /// <summary>A UI object on the UI layer.</summary>
     static GameObject UI(string iName, GameObject iParent)
     {
@@ -148,7 +154,7 @@ public static partial class Scenes
         foreach (Magic lMagic in Magics.MagicParams)
             Effect("Magic_" + lMagic.ID.ToString("000"), string.Format("Objects/Magics/Magic_{0:000}", lMagic.ID));
         foreach (string lPath in new[] { "Upper_Day", "Upper_Night", "Lower_Day", "Lower_Night" })
-            Prefab("BackGround_" + lPath, b => Picture("Picture", b), "Objects/BG/BackGround_" + lPath);
+            Prefab("BackGround_" + lPath, b => Add<MeshRenderer>(b, r => r.sharedMaterial = Shown("BackGround_" + lPath)), "Objects/BG/BackGround_" + lPath);
     }
 
     static void BuildMain()
@@ -331,14 +337,14 @@ public static partial class Scenes
         Func<int, double, double, WormHole> lWormHole = (id, seconds, span) => new WormHole
         {
             ID = id, AvailableSeconds = seconds, GenerateParSeconds = span, GenerateSpeed = 1, TrashSeconds = 120,
-            Crystal = Prefab("Crystal_" + id, c => Add<MeshRenderer>(c, r => r.sharedMaterial = new Material(Mat("Crystal")) { mainTexture = new Texture2D(1, 1) { name = "Crystal_" + id } })),
+            Crystal = Prefab("Crystal_" + id, c => Add<MeshRenderer>(c, r => r.sharedMaterial = Shown("Crystal_" + id))),
         };
         Singleton<WormHoles>(w =>
         {
             w.WormHoleGageObject = Add<WormHoleGage>(lGage, g => { g.AnimationRate = 1; g.MinimumSpeed = 0.1f; });
             w.TransportEffect = Prefab("TransportEffect", e => { Add<AnimationEndDestroy>(e); Clips(Obj("Effect", e), 1f, "Play", "Fever", "Special"); }).transform;
             w.FeverTimeEffect = Obj("FeverTimeEffect", w);
-            w.WormHoleList = new[] { lWormHole(1, 300, 10), lWormHole(2, 1800, 15), lWormHole(3, 7200, 20), lWormHole(10, 120, 5), lWormHole(11, 60, 3) };
+            w.WormHoleList = new[] { lWormHole(1, 300, 10), lWormHole(2, 1800, 15), lWormHole(3, 7200, 20), lWormHole(10, 120, 5), lWormHole(11, 20, 3) };
             w.SpecialID = 10;
             w.FeverID = 11;
         });

@@ -40,11 +40,67 @@ public abstract class MainTest : HostTest
 
     protected static Player Aya { get { return Players.GetPlayer(1); } }
 
+    /// <summary>Taps the monsters one after another until none is left.</summary>
+    protected void Clear()
+    {
+        for (int i = 0; i < 80 && Monsters().Length > 0; i++)
+        {
+            Run("wait 0.1");
+            if (Monsters().Length > 0) Tap(Monsters()[0].transform.position);
+            Run("wait 0.6");
+        }
+        Assert.Empty(Monsters());
+    }
+
     /// <summary>Moves one of the open wormhole's times, as if that many seconds had passed the other way.</summary>
     protected static void Shift(string iTime, double iSeconds)
     {
         var lProperty = typeof(WormHoles).GetProperty(iTime);
         lProperty.SetValue(null, ((DateTime)lProperty.GetValue(null)).AddSeconds(iSeconds));
+    }
+}
+
+public class TutorialTests : MainTest
+{
+    string Next(int iTaps = 1)
+    {
+        for (int i = 0; i < iTaps; i++) Run("tap 240 400", "wait 1");
+        return Run("screen");
+    }
+
+    [Fact]
+    public void FirstStartRunsEveryTutorialStepAndThenSaves()
+    {
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.SetInt("PrologueReaded", 1);
+        Enter();
+        Assert.Contains("Welcome!", Run("wait 1", "screen"));
+        Assert.Contains("Here they come!", Next(4));
+        Next();
+        Assert.Contains("Monsters appeared!", Run("wait 3", "screen"));
+        Next();
+        for (int i = 0; i < 4; i++)
+        {
+            Clear();
+            Run("wait 3", "tap 240 400", "wait 3");
+        }
+        Assert.Contains("Tap Aya's icon to transform.", Run("screen"));
+        Run("press CHRWindow_1", "press YES", "wait 3", "tap 240 400", "wait 3");
+        Assert.Contains("Transformed, she can defeat any monster", Run("screen"));
+        Assert.Contains("Open the party menu.", Next(3));
+        Assert.Contains("Pick the center place.", Run("press Button_Party", "wait 1", "screen"));
+        Assert.Contains("Pick a girl to put there.", Run("press PartyIcon_CENTER/PlayerUI_Lock(Clone)", "wait 1", "screen"));
+        Assert.Contains("Fill the right place too", Run("press PC_002/PlayerUI(Clone)", "wait 1", "screen"));
+        Run("tap 240 400", "wait 1", "press PartyIcon_RIGHT/PlayerUI_Lock(Clone)", "press PC_003/PlayerUI(Clone)", "wait 1", "press BACK", "wait 2");
+        Assert.Contains("party: RIGHT Rin", Run("screen"));
+        Assert.Contains("pick one to open a wormhole", Next(3));
+        Shift("AvailableTime", -60);
+        Run("wait 0.5", "press Button_WormHoles_Expand", "wait 1", "press WormHole_1", "press YES", "wait 3");
+        Assert.False(GameData.IsTutorialFinish);
+        Next(3);
+        Assert.True(GameData.IsTutorialFinish);
+        Run("quit");
+        Assert.Equal(2, PlayerPrefs.GetInt("Party_CENTER_PartyPlayerID"));
     }
 }
 
@@ -135,6 +191,62 @@ public class MainSoloTests : MainTest
         Aya.SetTransformationTime(DateTime.Now);
         Run("wait 1");
         Assert.Equal("A", Aya.GetTransformState());
+    }
+
+    [Fact]
+    public void SuperRareDefeatThatUnlocksAStoryShowsLoveAdvancesOpeningItsDetail()
+    {
+        EnemyController lLilith = Spawn(301);
+        Assert.Contains("sound: BGM plays SuperRare", Run("wait 1", "screen"));
+        Aya.SetTransformationTime(DateTime.Now.AddSeconds(30));
+        Players.Generate(PlayerParty.PositionID.LEFT, 1, false);
+        PlayerParty.Activate(PlayerParty.PositionID.LEFT);
+        Run("wait 0.5");
+        Tap(lLilith.transform.position);
+        Run("wait 3");
+        Assert.Equal(1, Enemies.GetEnemyParam(301).GetCount());
+        Assert.Contains("button: UI_Information/UILoveAdvancesEnemy(Clone)/Button_LoveAdvances", Run("screen"));
+        Assert.Contains("panel: GUIManager/Menu_Monster_SRare", Run("press Button_LoveAdvances", "wait 1", "screen"));
+    }
+
+    [Fact]
+    public void SpecialItemsAskBeforeUseRefuseWhenUselessAndOpenTheStoreWhenNoneIsHeld()
+    {
+        Run("press Button_Items_Expand", "wait 1");
+        Assert.Contains("panel: GUIManager/Menu_Store_RareUp", Run("press Button_RareUp", "wait 1", "screen"));
+        Run("press BACK", "wait 1");
+        Enemies.SetRareUpItemCount(2);
+        Enemies.SetRestorItemCount(1);
+        WormHoles.SetSpecialCrystalCount(1);
+        Players.SetTransformationItemCount(1);
+
+        Assert.Contains("Use a rare-up item?", Run("press Button_RareUp", "screen"));
+        Assert.Contains("number: GUIManager/Menu_Main/RareupTime/Minutes = 9", Run("press YES", "wait 1", "screen"));
+        Run("press Button_Items_Expand", "wait 1", "press Button_RareUp", "press YES", "wait 1");
+        Assert.Contains("The rare-up item is already working.", Run("screen"));
+        Run("press OK_ONLY", "wait 1");
+        Assert.Contains("There is no monster to revive.", Run("press Button_Revival", "press YES", "wait 1", "screen"));
+        Run("press OK_ONLY", "wait 1");
+        Spawn(1);
+        Assert.Contains("Defeat the monsters on the field first.", Run("press Button_WormHoleSpecial", "press YES", "wait 1", "screen"));
+        Assert.Equal(1, WormHoles.SpecialCrystalCount);
+
+        Assert.Contains("Transform now?", Run("press OK_ONLY", "wait 1", "press Button_Transform", "screen"));
+        Run("press YES", "wait 2", "tap 240 400", "wait 2");
+        Assert.Equal("B", Aya.GetTransformState());
+        Assert.Equal(0, Players.TransformationItemCount);
+    }
+
+    [Fact]
+    public void MusicFollowsTheStoryAndTheBackgroundTheTimeOfDay()
+    {
+        string lScreen = Run("wait 4", "screen");
+        Assert.Contains("sound: BGM plays Main", lScreen);
+        Assert.Contains("picture: BackGround_Upper_" + (EL_Singleton<GameManager>.GetInstance().IsNight() ? "Night" : "Day"), lScreen);
+        Scenarios.Play(Scenarios.GetScenarios(1)[0]);
+        Assert.Contains("sound: BGM plays Scenario", Run("wait 2", "screen"));
+        Assert.Contains("sounds: SE played Button", Run("press BackButton", "wait 2", "screen"));
+        Assert.Contains("sound: BGM plays Main", Run("wait 3", "screen"));
     }
 
     [Fact]
