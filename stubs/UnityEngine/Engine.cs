@@ -28,7 +28,7 @@ namespace UnityEngine
         public static string LoadedLevel { get; private set; } = "";
 
         /// <summary>Empties the world, as a new start would: every object is destroyed; queues, scenes, resources, input,
-        /// clock and unsaved PlayerPrefs start anew.</summary>
+        /// clock, the phone's calls and unsaved PlayerPrefs start anew.</summary>
         public static void Reset()
         {
             foreach (GameObject lObject in Objects.ToArray()) if (lObject.transform.parent is null) DestroyNow(lObject);
@@ -45,6 +45,7 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.FilePath = PlayerPrefs.FilePath;
             Resources.sAssets.Clear();
+            AndroidJNI.Calls.Clear();
             GUI.color = Color.white;
         }
 
