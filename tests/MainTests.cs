@@ -153,7 +153,7 @@ public class MainFieldTests : MainTest
         Run("wait 3");
         Assert.True(lTrash == null);
 
-        EnemyController lGoblin = Spawn(11);
+        EnemyController lGoblin = Spawn(4);
         string lHit = Tap(lGoblin.transform.position) + Run("screen");
         Assert.Contains("text: Clone = \"This monster is too strong! Transform to defeat it.\"", lHit.Replace("TextTryTransform(Clone)", "Clone"));
         Assert.NotEqual(EnemyState.HIT_BURNING, lGoblin.GetFSMState());
@@ -180,7 +180,7 @@ public class MainSoloTests : MainTest
         Assert.True(WormHoles.IsFeverTime());
 
         Aya.SetExp(45);
-        EnemyController lGoblin = Spawn(11);
+        EnemyController lGoblin = Spawn(4);
         Tap(lGoblin.transform.position);
         string lAfter = Run("wait 3", "screen") + Run("wait 3", "screen");
         Assert.Contains("text: LevelUpText = \"Level up!\"", lAfter);
@@ -196,7 +196,7 @@ public class MainSoloTests : MainTest
     [Fact]
     public void SuperRareDefeatThatUnlocksAStoryShowsLoveAdvancesOpeningItsDetail()
     {
-        EnemyController lLilith = Spawn(301);
+        EnemyController lLilith = Spawn(7);
         Assert.Contains("sound: BGM plays SuperRare", Run("wait 1", "screen"));
         Aya.SetTransformationTime(DateTime.Now.AddSeconds(30));
         Players.Generate(PlayerParty.PositionID.LEFT, 1, false);
@@ -204,7 +204,7 @@ public class MainSoloTests : MainTest
         Run("wait 0.5");
         Tap(lLilith.transform.position);
         Run("wait 3");
-        Assert.Equal(1, Enemies.GetEnemyParam(301).GetCount());
+        Assert.Equal(1, Enemies.GetEnemyParam(7).GetCount());
         Assert.Contains("button: UI_Information/UILoveAdvancesEnemy(Clone)/Button_LoveAdvances", Run("screen"));
         Assert.Contains("panel: GUIManager/Menu_Monster_SRare", Run("press Button_LoveAdvances", "wait 1", "screen"));
     }
@@ -252,7 +252,7 @@ public class MainSoloTests : MainTest
     [Fact]
     public void MonsterTurnsIntoItsTrashFormWhenItsTimeEnds()
     {
-        EnemyController lGoblin = Spawn(11, 0);
+        EnemyController lGoblin = Spawn(4, 0);
         Run("wait 1");
         Assert.True(lGoblin == null);
         Assert.True(Monsters().Single().IsTrash());

@@ -85,8 +85,8 @@ public class SaveTests : MainTest
         PlayerParty.Activate(PlayerParty.PositionID.CENTER);
         EL_Singleton<SE>.GetInstance().SetMute(true);
         Run("press Button_WormHoles_Expand", "wait 1", "press WormHole_2", "press YES", "wait 1");
-        EnemyController lGoblin = Spawn(11);
-        Spawn(12, 0);
+        EnemyController lGoblin = Spawn(4);
+        Spawn(5, 0);
         lGoblin.transform.localPosition = new Vector3(9, 0.1f, 0);
         Run("pause", "resume");
         DateTime lAvailable = WormHoles.AvailableTime;
@@ -104,7 +104,7 @@ public class SaveTests : MainTest
         EnemyController[] lMonsters = Monsters();
         Assert.Equal(2, lMonsters.Length);
         Assert.Equal(5f, lMonsters.Max(m => Mathf.Abs(m.transform.localPosition.x)), 3);
-        Assert.Contains(lMonsters, m => m.EnemyID == 1 && m.OriginalID == 12);
+        Assert.Contains(lMonsters, m => m.EnemyID == 1 && m.OriginalID == 5);
 
         Run("press Button_Debug", "wait 1", "press InitializeGame", "wait 1");
         Assert.Equal(0, PunitivePoint.Get());
