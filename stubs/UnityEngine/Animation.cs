@@ -81,7 +81,6 @@ namespace UnityEngine
         public void Stop() { foreach (AnimationState lState in mStates) { lState.enabled = false; lState.time = 0; } }
         public void Stop(string name) { AnimationState lState = this[name]; if (lState != null) { lState.enabled = false; lState.time = 0; } }
         public void Rewind(string name) { AnimationState lState = this[name]; if (lState != null) lState.time = 0; }
-        public void Sample() { }
 
         void OnEnable()
         {

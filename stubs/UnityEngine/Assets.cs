@@ -39,7 +39,6 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return Time.frameCount > mFrame; } }
-        public string error { get { return null; } }
         /// <summary>The texture keeps its size and stays blank; it takes the file's name.</summary>
         public void LoadImageIntoTexture(Texture2D tex) { tex.name = System.IO.Path.GetFileNameWithoutExtension(url); }
         public void Dispose() { }

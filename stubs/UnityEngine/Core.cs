@@ -61,10 +61,8 @@ namespace UnityEngine
         {
             string lText = type + ": " + message;
             Engine.Log.Add(lText);
-            if (Verbose || type == LogType.Error) Console.Error.WriteLine(lText);
+            if (type == LogType.Error) Console.Error.WriteLine(lText);
         }
-        /// <summary>Host setting: print every log line, not just errors.</summary>
-        public static bool Verbose;
     }
 
     public struct LayerMask

@@ -150,7 +150,7 @@ namespace UnityEngine
                 if (!lBehaviour.gameObject.activeInHierarchy) continue;
                 lBehaviour.mStarted = true;
                 object lResult = CallReturn(lBehaviour, "Start", null);
-                if (lResult is IEnumerator) StartCoroutine(lBehaviour, (IEnumerator)lResult, null);
+                if (lResult is IEnumerator) StartCoroutine(lBehaviour, (IEnumerator)lResult);
             }
         }
 
@@ -183,7 +183,7 @@ namespace UnityEngine
                     else
                     {
                         if (lComponent.mAwoken && lComponent is Behaviour && ((Behaviour)lComponent).enabled) Call(lComponent, "OnDisable");
-                        if (lComponent is MonoBehaviour) StopCoroutines((MonoBehaviour)lComponent, null);
+                        if (lComponent is MonoBehaviour) StopCoroutines((MonoBehaviour)lComponent);
                     }
                 }
             }
@@ -242,7 +242,7 @@ namespace UnityEngine
                 Call(component, "OnDestroy");
             }
             component.mDestroyed = true;
-            if (component is MonoBehaviour) StopCoroutines((MonoBehaviour)component, null);
+            if (component is MonoBehaviour) StopCoroutines((MonoBehaviour)component);
         }
 
         //------------------------------------------------------------------------------
@@ -307,9 +307,9 @@ namespace UnityEngine
         //------------------------------------------------------------------------------
         // Coroutines and invokes
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var lCoroutine = new Coroutine { mOwner = owner, mRoutine = routine, mMethodName = methodName };
+            var lCoroutine = new Coroutine { mOwner = owner, mRoutine = routine };
             if (routine == null) { lCoroutine.mDone = true; return lCoroutine; }
             sCoroutines.Add(lCoroutine);
             Resume(lCoroutine);
@@ -357,10 +357,10 @@ namespace UnityEngine
             sCoroutines.Remove(coroutine);
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, string methodName)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine lCoroutine in sCoroutines.ToArray())
-                if (ReferenceEquals(lCoroutine.mOwner, owner) && (methodName == null || lCoroutine.mMethodName == methodName)) StopCoroutine(lCoroutine);
+                if (ReferenceEquals(lCoroutine.mOwner, owner)) StopCoroutine(lCoroutine);
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)

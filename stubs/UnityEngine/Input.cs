@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13, Menu = 319 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public struct Touch
     {

@@ -115,8 +115,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return mComponents.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.mDestroyed); }
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-        public Component GetComponent(string type) { return mComponents.FirstOrDefault(c => c.GetType().Name == type && !c.mDestroyed); }
-        public T[] GetComponents<T>() where T : Component { return mComponents.OfType<T>().Where(c => !c.mDestroyed).ToArray(); }
         public Component[] GetComponents(Type type) { return mComponents.Where(c => type.IsInstanceOfType(c) && !c.mDestroyed).ToArray(); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
@@ -206,8 +204,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return mGameObject.GetComponent<T>(); }
-        public Component GetComponent(string type) { return mGameObject.GetComponent(type); }
-        public T[] GetComponents<T>() where T : Component { return mGameObject.GetComponents<T>(); }
         public Component[] GetComponents(Type type) { return mGameObject.GetComponents(type); }
         public Component GetComponentInChildren(Type type) { return mGameObject.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() where T : Component { return mGameObject.GetComponentInChildren<T>(); }
@@ -256,14 +252,7 @@ namespace UnityEngine
         public bool useGUILayout = true;
         internal bool mStarted;
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            return Engine.StartCoroutine(this, (IEnumerator)Engine.CallReturn(this, methodName, value), methodName);
-        }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
@@ -303,7 +292,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour mOwner;
         internal IEnumerator mRoutine;
-        internal string mMethodName;
         internal bool mDone;
         internal float mResumeTime;
         internal int mFrame;
@@ -312,6 +300,5 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; set; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text ?? ""); } }
     }
 }

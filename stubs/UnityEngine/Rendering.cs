@@ -102,13 +102,11 @@ namespace UnityEngine
     {
         Vector3[] mVertices = new Vector3[0];
         Vector2[] mUV = new Vector2[0];
-        int[] mTriangles = new int[0];
         int[] mStrip = new int[0];
 
         /// <summary>Getters hand out copies, as the engine does.</summary>
         public Vector3[] vertices { get { return (Vector3[])mVertices.Clone(); } set { mVertices = (Vector3[])value.Clone(); } }
         public Vector2[] uv { get { return (Vector2[])mUV.Clone(); } set { mUV = (Vector2[])value.Clone(); } }
-        public int[] triangles { get { return (int[])mTriangles.Clone(); } set { mTriangles = (int[])value.Clone(); } }
         public void SetTriangleStrip(int[] triangles, int submesh) { mStrip = (int[])triangles.Clone(); }
         public int[] GetTriangleStrip(int submesh) { return (int[])mStrip.Clone(); }
     }
@@ -143,7 +141,6 @@ namespace UnityEngine
             mPixels = new Color[width * height];
         }
         public void SetPixel(int x, int y, Color color) { mPixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return mPixels[y * width + x]; }
         public Color[] GetPixels() { return (Color[])mPixels.Clone(); }
         public void SetPixels(Color[] colors) { SetPixels(0, 0, width, height, colors); }
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
