@@ -1,5 +1,5 @@
-// The example host's command loop and screen printer. Commands: wait S, tap X Y, swipe X1 Y1 X2 Y2, click X Y,
-// key escape, pause, resume, press PATH, screen, quit. Points are screen coordinates, bottom-left origin.
+// The example host's command loop and screen printer. Commands: wait S, tap X Y, swipe X1 Y1 X2 Y2, swipe PATH DX DY,
+// click X Y, key escape, pause, resume, press PATH, screen, quit. Points are screen coordinates, bottom-left origin.
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -50,7 +50,10 @@ public class Host
         {
         case "wait": Frames(Mathf.CeilToInt(lNumber(1) / Time.deltaTime - 1e-3f)); break;
         case "tap": Drag(new Vector2(lNumber(1), lNumber(2)), new Vector2(lNumber(1), lNumber(2)), HOLD_FRAMES); break;
-        case "swipe": Drag(new Vector2(lNumber(1), lNumber(2)), new Vector2(lNumber(3), lNumber(4)), SWIPE_FRAMES); break;
+        case "swipe":
+            if (lWords.Length == 4) SwipeControl(lWords[1], new Vector2(lNumber(2), lNumber(3)));
+            else Drag(new Vector2(lNumber(1), lNumber(2)), new Vector2(lNumber(3), lNumber(4)), SWIPE_FRAMES);
+            break;
         case "click":
             Input.SetMouse(true, new Vector2(lNumber(1), lNumber(2)));
             Frames(HOLD_FRAMES);
@@ -82,29 +85,43 @@ public class Host
         }
     }
 
-    /// <summary>The finger goes down at one point, moves to the other over the frames, and lifts.</summary>
-    void Drag(Vector2 iFrom, Vector2 iTo, int iFrames)
+    /// <summary>The finger goes down at one point (pressing the control, when given), moves to the other over the frames, and lifts.</summary>
+    void Drag(Vector2 iFrom, Vector2 iTo, int iFrames, UIButton iPress = null)
     {
         for (int i = 0; i <= iFrames; i++)
         {
             Input.SetTouch(true, iFrom + (iTo - iFrom) * ((float)i / iFrames));
             Frames(1);
+            if (i == 0 && iPress != null) iPress.Press();
         }
         Input.SetTouch(false, iTo);
         Frames(HOLD_FRAMES);
     }
 
-    void Press(string iPath)
+    /// <summary>The shown, touchable button whose object path ends with the given one; null (and told) when none.</summary>
+    UIButton Touchable(string iPath)
     {
         UIButton lButton = Object.FindObjectsOfType(typeof(UIButton)).Cast<UIButton>()
             .FirstOrDefault(b => b.IsTouchable() && ("/" + PathOf(b.transform)).EndsWith("/" + iPath.Trim('/')));
-        if (lButton == null)
-        {
-            mOutput.WriteLine("no touchable button " + iPath);
-            return;
-        }
+        if (lButton == null) mOutput.WriteLine("no touchable button " + iPath);
+        return lButton;
+    }
+
+    void Press(string iPath)
+    {
+        UIButton lButton = Touchable(iPath);
+        if (lButton == null) return;
         lButton.Press();
         Frames(1);
+    }
+
+    /// <summary>As in EZ GUI, a finger that goes down on a control presses it; it then drags by the distance and lifts.</summary>
+    void SwipeControl(string iPath, Vector2 iDistance)
+    {
+        UIButton lButton = Touchable(iPath);
+        if (lButton == null) return;
+        Vector2 lFrom = GUIPoint(lButton.transform, Vector3.zero);
+        Drag(lFrom, lFrom + iDistance, SWIPE_FRAMES, lButton);
     }
 
     /// <summary>Where the main camera shows a world point, in screen coordinates (bottom-left origin).</summary>
@@ -122,13 +139,23 @@ public class Host
         return string.Format(CultureInfo.InvariantCulture, "{0:F0} {1:F0}", lPoint.x, lPoint.y);
     }
 
+    /// <summary>
+    /// Where a point of the GUI shows, in screen coordinates: the GUI stands aside from the field (see MainScene), its
+    /// root at the middle of the screen as the UI camera sees it, a unit a pixel.
+    /// </summary>
+    static Vector2 GUIPoint(Transform iTransform, Vector3 iOffset)
+    {
+        Vector3 lLocal = iTransform.position - iTransform.root.position + iOffset;
+        return new Vector2(Screen.width * 0.5f + lLocal.x, Screen.height * 0.5f + lLocal.y);
+    }
+
     static string PathOf(Transform iTransform)
     {
         return iTransform.parent == null ? iTransform.name : PathOf(iTransform.parent) + "/" + iTransform.name;
     }
 
     /// <summary>
-    /// What a screen would show: open panels, shown texts, touchable buttons (those that call a method), numbers,
+    /// What a screen would show: open panels, shown texts, touchable buttons (those that call a method), scrolled images, numbers,
     /// pictures, sounds (playing, and those played once since the last screen), the fade, gauges, the party, monsters
     /// and tagged objects.
     /// </summary>
@@ -141,6 +168,12 @@ public class Host
             if (!lText.IsHidden()) mOutput.WriteLine("text: " + lText.name + " = \"" + lText.Text + "\"");
         foreach (UIButton lButton in Object.FindObjectsOfType(typeof(UIButton)))
             if (lButton.IsTouchable() && lButton.scriptWithMethodToInvoke != null) mOutput.WriteLine("button: " + PathOf(lButton.transform));
+        foreach (EZGUI_ScrollImage lImage in Object.FindObjectsOfType(typeof(EZGUI_ScrollImage)))
+        {
+            UIButton lButton = lImage.GetComponent<UIButton>();
+            Vector2 lPoint = GUIPoint(lImage.transform, lButton.offset);
+            if (lButton.height > 0) mOutput.WriteLine(string.Format(CultureInfo.InvariantCulture, "image: {0} at {1:F0} {2:F0}", PathOf(lImage.transform), lPoint.x, lPoint.y));
+        }
         foreach (UI_Numbers lNumbers in Object.FindObjectsOfType(typeof(UI_Numbers)))
         {
             string lDigits = string.Concat(lNumbers.Locators.Where(l => l.gameObject.activeInHierarchy).OrderBy(l => l.localPosition.x)

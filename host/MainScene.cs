@@ -263,6 +263,8 @@ public static partial class Scenes
         lMain.RevivalItemCount = ItemCount(lRevival.gameObject);
         lMain.RareupItemCount = ItemCount(lRareUp.gameObject);
         lMain.TransformItemCount = ItemCount(lButton("Button_Transform").gameObject);
+        // Menu_Main shows the mirror count at its Awake, before the counter's own: the scene sets it shown at start.
+        lMain.TransformItemCount.HideAtStart = false;
         foreach (EZGUI_Button lHidden in lMain.SpecialItemButtons) lHidden.GetComponent<UIButton>().Hide(true);
         lMain.TryReviveItemButton = lButton("Button_TryRevivalItem").GetComponent<UIButton>();
         lMain.TryReviveItemButton.Hide(true);

@@ -267,6 +267,15 @@ public class MenuTests : MainTest
         // The 600-high window shows the first image whole and the top of the second.
         float lFirst = GameObject.Find("ScrollImages/0").GetComponent<UIButton>().height;
         Assert.Equal(600.0, lFirst + GameObject.Find("ScrollImages/1").GetComponent<UIButton>().height, 0);
+        // Image 1 stands below image 0; a finger on them lifts both, and past either end they spring back.
+        string lImage0 = "image: GUIManager/Menu_Help_001/ScrollImages/0 at 240 ", lImage1 = lImage0.Replace("/0 at", "/1 at");
+        Assert.Contains(lImage0 + "500", lPage);
+        Assert.Contains(lImage1 + "200", lPage);
+        string lScrolled = Screen("swipe ScrollImages 0 300");
+        Assert.Contains(lImage0 + "684", lScrolled);
+        Assert.Contains(lImage1 + "468", lScrolled);
+        Assert.Contains(lImage0 + "600", Screen("wait 5"));
+        Assert.Contains(lImage0 + "500", Screen("swipe ScrollImages 0 -300", "wait 5"));
 
         string lBack = Open("Menu_Help_001/BACK");
         Assert.DoesNotContain("panel: GUIManager/Menu_Help_001", lBack);
