@@ -171,8 +171,9 @@ public class Host
         foreach (EZGUI_ScrollImage lImage in Object.FindObjectsOfType(typeof(EZGUI_ScrollImage)))
         {
             UIButton lButton = lImage.GetComponent<UIButton>();
+            if (lButton.height <= 0) continue;
             Vector2 lPoint = GUIPoint(lImage.transform, lButton.offset);
-            if (lButton.height > 0) mOutput.WriteLine(string.Format(CultureInfo.InvariantCulture, "image: {0} at {1:F0} {2:F0}", PathOf(lImage.transform), lPoint.x, lPoint.y));
+            mOutput.WriteLine(string.Format(CultureInfo.InvariantCulture, "image: {0} at {1:F0} {2:F0}", PathOf(lImage.transform), lPoint.x, lPoint.y));
         }
         foreach (UI_Numbers lNumbers in Object.FindObjectsOfType(typeof(UI_Numbers)))
         {

@@ -48,7 +48,6 @@ namespace UnityEngine
 
         public AnimationState this[string name] { get { return mStates.Find(s => s.name == name); } }
         public IEnumerator GetEnumerator() { return mStates.ToList().GetEnumerator(); }
-        public int GetClipCount() { return mStates.Count; }
         public AnimationClip GetClip(string name) { AnimationState lState = this[name]; return lState == null ? null : lState.mClip; }
 
         public void AddClip(AnimationClip clip, string newName)
@@ -80,7 +79,6 @@ namespace UnityEngine
         public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation); }
         public void Stop() { foreach (AnimationState lState in mStates) { lState.enabled = false; lState.time = 0; } }
         public void Stop(string name) { AnimationState lState = this[name]; if (lState != null) { lState.enabled = false; lState.time = 0; } }
-        public void Rewind(string name) { AnimationState lState = this[name]; if (lState != null) lState.time = 0; }
 
         void OnEnable()
         {
@@ -121,16 +119,6 @@ namespace UnityEngine
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-        /// <summary>Linear between the keys, clamped at both ends.</summary>
-        public float Evaluate(float time)
-        {
-            if (keys.Length == 0) return 0;
-            if (time <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-                if (time <= keys[i].time)
-                    return Mathf.Lerp(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
-            return keys[keys.Length - 1].value;
         }
     }
 }

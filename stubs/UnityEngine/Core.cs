@@ -8,14 +8,11 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static readonly DateTime sStart = DateTime.Now;
         /// <summary>The loop's fixed step.</summary>
         public static float deltaTime { get { return 1f / 30f; } }
-        public static float fixedDeltaTime { get { return deltaTime; } }
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale = 1f;
-        public static float realtimeSinceStartup { get { return (float)(DateTime.Now - sStart).TotalSeconds; } }
         internal static void Reset() { time = 0; frameCount = 0; timeScale = 1f; }
         internal static void Advance() { frameCount++; time = frameCount * deltaTime; }
     }
@@ -32,7 +29,6 @@ namespace UnityEngine
         public static string dataPath { get { return Directory.GetCurrentDirectory(); } }
         public static string loadedLevelName { get { return Engine.LoadedLevel; } }
         public static bool isPlaying { get { return true; } }
-        public static void LoadLevel(string name) { Engine.RequestLevel(name); }
         /// <summary>The level loads at the end of the frame; the operation is done from then on.</summary>
         public static AsyncOperation LoadLevelAsync(string name)
         {
@@ -75,7 +71,6 @@ namespace UnityEngine
         /// <summary>The project's layer names (its tag manager settings), set by the host.</summary>
         public static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water" };
         public static int NameToLayer(string layerName) { return Array.IndexOf(Names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < Names.Length ? Names[layer] : ""; }
     }
 
     /// <summary>Values kept in a JSON file, read at first use, written by Save.</summary>

@@ -7,7 +7,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
@@ -19,7 +18,7 @@ namespace UnityEngine
         static bool sHostTouch, sTouchDown;
         static Vector2 sHostTouchPosition;
         static Touch sTouch;
-        static bool sHostMouse, sMouse, sMouseDown, sMouseUp;
+        static bool sHostMouse, sMouse, sMouseDown;
         static Vector3 sMousePosition;
         static KeyCode sHostKey, sKey;
 
@@ -32,7 +31,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            sHostTouch = sTouchDown = sHostMouse = sMouse = sMouseDown = sMouseUp = false;
+            sHostTouch = sTouchDown = sHostMouse = sMouse = sMouseDown = false;
             sHostKey = sKey = KeyCode.None;
         }
 
@@ -59,7 +58,6 @@ namespace UnityEngine
             bool lMouse = sHostMouse || sHostTouch;
             if (sHostTouch) sMousePosition = sHostTouchPosition;
             sMouseDown = lMouse && !sMouse;
-            sMouseUp = !lMouse && sMouse;
             sMouse = lMouse;
             sKey = sHostKey;
             sHostKey = KeyCode.None;
@@ -67,12 +65,9 @@ namespace UnityEngine
 
         public static int touchCount { get { return sTouchDown ? 1 : 0; } }
         public static Touch GetTouch(int index) { return sTouch; }
-        public static Touch[] touches { get { return sTouchDown ? new[] { sTouch } : new Touch[0]; } }
         public static Vector3 mousePosition { get { return sMousePosition; } }
         public static bool GetMouseButton(int button) { return button == 0 && sMouse; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && sMouseDown; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && sMouseUp; }
         public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && sKey == key; }
-        internal static bool MouseDownThisFrame { get { return sMouseDown; } }
     }
 }

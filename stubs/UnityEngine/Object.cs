@@ -23,7 +23,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return o != null; }
         public override bool Equals(object o) { return o is Object && this == (Object)o; }
         public override int GetHashCode() { return base.GetHashCode(); }
-        public int GetInstanceID() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -126,7 +125,6 @@ namespace UnityEngine
         {
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         }
-        public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
         public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type).FirstOrDefault(); }
         public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
         void CollectComponents(Type type, bool includeInactive, List<Component> result)
@@ -181,14 +179,9 @@ namespace UnityEngine
             return Engine.Objects.Where(o => o.activeInHierarchy && o.tag == tag).ToArray();
         }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
     }
 
     public class Component : Object
@@ -202,13 +195,8 @@ namespace UnityEngine
         public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
         public bool CompareTag(string tag) { return mGameObject.tag == tag; }
 
-        public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return mGameObject.GetComponent<T>(); }
-        public Component[] GetComponents(Type type) { return mGameObject.GetComponents(type); }
-        public Component GetComponentInChildren(Type type) { return mGameObject.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() where T : Component { return mGameObject.GetComponentInChildren<T>(); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return mGameObject.GetComponentsInChildren(type, includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() where T : Component { return mGameObject.GetComponentsInChildren<T>(false); }
 
         public void SendMessage(string methodName) { mGameObject.SendMessage(methodName); }
@@ -249,12 +237,10 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
         internal bool mStarted;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
         public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }

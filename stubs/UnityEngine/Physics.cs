@@ -45,7 +45,6 @@ namespace UnityEngine
     public sealed class Collision
     {
         public Collider collider;
-        public Vector3 relativeVelocity;
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
@@ -157,22 +156,13 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
     public sealed class Rigidbody : Component
     {
         public Vector3 velocity;
-        public float mass = 1f;
         public bool useGravity = true;
         public bool isKinematic;
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            velocity += mode == ForceMode.VelocityChange ? force : mode == ForceMode.Impulse ? force / mass
-                : mode == ForceMode.Acceleration ? force * Time.deltaTime : force / mass * Time.deltaTime;
-        }
     }
 
     public static class Physics

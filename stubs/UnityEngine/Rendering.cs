@@ -17,7 +17,6 @@ namespace UnityEngine
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public int cullingMask = -1;
         public float depth;
-        public Color backgroundColor = Color.black;
 
         public float near { get { return nearClipPlane; } set { nearClipPlane = value; } }
         public float far { get { return farClipPlane; } set { farClipPlane = value; } }
@@ -70,7 +69,6 @@ namespace UnityEngine
             get { return mMaterials.FirstOrDefault(); }
             set { mMaterials = new[] { value }; mInstanced = false; }
         }
-        public Material[] sharedMaterials { get { return mMaterials; } set { mMaterials = value; mInstanced = false; } }
         /// <summary>The renderer's own copy of its first material, made at first use.</summary>
         public Material material
         {
@@ -95,7 +93,6 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh mesh;
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     public sealed class Mesh : Object

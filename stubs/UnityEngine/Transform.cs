@@ -54,13 +54,6 @@ namespace UnityEngine
             }
             return lCurrent;
         }
-        public Transform FindChild(string name) { return Find(name); }
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; !(t is null); t = t.mParent) if (t == parent) return true;
-            return false;
-        }
-        public void DetachChildren() { foreach (Transform lChild in mChildren.ToArray()) lChild.parent = null; }
 
         public Quaternion rotation
         {
@@ -96,8 +89,6 @@ namespace UnityEngine
         {
             return scale == 0f ? 0f : value / scale;
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
