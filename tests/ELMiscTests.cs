@@ -158,9 +158,11 @@ public class ELMiscTests : EngineTest
     [InlineData(EL_UIAnchor.LOWER_LEFT, -120, 0, 40)]
     [InlineData(EL_UIAnchor.LOWER_CENTER, 0, -50, 40)]
     [InlineData(EL_UIAnchor.LOWER_RIGHT, 120, -100, 40)]
-    public void UITextureAnchorFollowsScreenWidthAndOriginMovesQuad(EL_UIAnchor anchor, float shift, float left, float top)
+    [InlineData(EL_UIAnchor.UPPER_RIGHT, -15, -100, 0, 1280)]   // 720x1280 shows 450 of the 800-high design space
+    public void UITextureAnchorFollowsScreenWidthAndOriginMovesQuad(EL_UIAnchor anchor, float shift, float left, float top, int height = 800)
     {
         Screen.width = 720;
+        Screen.height = height;
         EL_UITexture lTexture = Make<EL_UITexture>();
         lTexture.Anchor = anchor;
         lTexture.Origin = anchor;

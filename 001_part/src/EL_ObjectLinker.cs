@@ -77,9 +77,9 @@ public class EL_ObjectLinker : MonoBehaviour
     
     var tag = gameObject.tag;
     var layer = gameObject.layer;
-    // GetComponentsInChildren includes the root itself, so the recursive loop also covers the
-    // instance.
-    var transforms = instantiated.GetComponentsInChildren<Transform>();
+    // GetComponentsInChildren includes the root itself and, with true, the inactive descendants,
+    // so the recursive loop covers the whole instance.
+    var transforms = instantiated.GetComponentsInChildren<Transform>( true );
 
     // Null参照回避のため、必ず１回は書いてください。
     if ( TagOption == Option.COPY || TagOption == Option.COPY_RECURSIVE )

@@ -65,9 +65,9 @@ public class EL_UITexture : MonoBehaviour
 		mVector3Work = Position;
 		// Priority becomes depth, so a larger value is farther from the UI camera.
 		mVector3Work.z = Priority;
-		// This is half the extra screen width. On a 720-wide screen it is 120, which moves left
-		// anchors to -360 and right anchors to 360.
-		float lHalfOffsetWidth = (Screen.width - SCREEN_WIDTH) * 0.5f;
+		// This is half the extra width the screen shows in design units, where the height is always
+		// 800. A 720x1280 screen shows 450, so it is -15, which moves left anchors to -225.
+		float lHalfOffsetWidth = (SCREEN_HEIGHT * Screen.width / Screen.height - SCREEN_WIDTH) * 0.5f;
 
 		switch (Anchor)
 		{

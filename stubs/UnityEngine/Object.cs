@@ -197,7 +197,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : Component { return mGameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>() where T : Component { return mGameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() where T : Component { return mGameObject.GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
 
         public void SendMessage(string methodName) { mGameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { mGameObject.SendMessage(methodName, value); }
