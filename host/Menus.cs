@@ -283,23 +283,20 @@ public static partial class Scenes
     {
         EZGUI_Menu[] lPages = Enumerable.Range(0, 3).Select(i => Menu<EZGUI_Menu>(string.Format("Menu_Help_{0:000}", i), iGUI, p =>
         {
-            GameObject[] lImageObjects = Enumerable.Range(0, 2).Select(j =>
+            GameObject lImages = UI("ScrollImages", p.gameObject);
+            Add<EZGUI_ScrollImages>(lImages, s => { s.RenderSize = new Vector2(440, 600); s.MaxImageCount = 2; s.BackSpeed = 0.2f; });
+            for (int j = 0; j < 2; j++)
             {
                 string lPath = string.Format("Materials/Help/Help_{0:000}_{1}", i, j);
                 Material lMaterial = Mat(lPath.Substring(lPath.LastIndexOf('/') + 1));
                 lMaterial.mainTexture = new Texture2D(4, 4) { name = lMaterial.name };
                 Resources.Register(lPath, lMaterial);
-                GameObject lImage = Picture(j.ToString(), p.gameObject);
+                GameObject lImage = Picture(j.ToString(), lImages);
                 lImage.layer = LAYER_UI;
                 Add<BoxCollider>(lImage);
                 Add<EZGUI_ScrollImage>(lImage).GetComponent<UIButton>().SetSize(440, 400);
                 Add<EZGUI_AttachMaterial>(lImage, a => a.Path = lPath);
-                return lImage;
-            }).ToArray();
-            // The images start before their scroller, which measures them at its Start.
-            GameObject lImages = UI("ScrollImages", p.gameObject);
-            foreach (GameObject lImage in lImageObjects) lImage.transform.parent = lImages.transform;
-            Add<EZGUI_ScrollImages>(lImages, s => { s.RenderSize = new Vector2(440, 600); s.MaxImageCount = 2; s.BackSpeed = 0.2f; });
+            }
         })).ToArray();
         Menu<Menu_Help>("Menu_Help", iGUI, h =>
         {

@@ -155,7 +155,7 @@ public class EnemiesTests : EngineTest
         Assert.False(Enemies.ToUseRareUpItem());
         Assert.False(Enemies.IsAvailableRareUpItem());   // none owned: no window
         Enemies.AddRareUpItem(2);
-        Enemies.ToUseRareUpItem();
+        Assert.True(Enemies.ToUseRareUpItem());
         Assert.Equal(1, Enemies.RareUpItemCount);
         Assert.True(Enemies.IsAvailableRareUpItem());
         Assert.InRange((Enemies.RareUpItemAvailableTime - DateTime.Now).TotalSeconds, 58, 60);
@@ -189,6 +189,9 @@ public class EnemiesTests : EngineTest
         Assert.Null(Enemies.Generate(A));
         Assert.Null(Enemies.Generate(TN));
         Assert.NotNull(Enemies.Generate(A, false));
+        Assert.Equal(Enemies.ENEMY_MAX, Enemies.AppearCount);
+        EnemyController lUnmanaged = Enemies.Generate(A, false).GetComponent<EnemyController>();
+        Enemies.ConvertToTrashMonster(lUnmanaged);          // no room for its weak form: nothing replaces it
         Assert.Equal(Enemies.ENEMY_MAX, Enemies.AppearCount);
         Enemies.DestroyAllEnemys();
         Assert.Equal(0, Enemies.AppearCount);

@@ -194,6 +194,18 @@ public class MainSoloTests : MainTest
     }
 
     [Fact]
+    public void AGirlRankingUpAgainWhileEveryGaugeShowsGetsHerNewGauge()
+    {
+        UI_Information lInformation = GameObject.FindGameObjectWithTag("UI_Information").GetComponent<UI_Information>();
+        lInformation.SetLoveAdvances(PlayerParty.PositionID.LEFT, 1);
+        lInformation.SetLoveAdvances(PlayerParty.PositionID.CENTER, 2);
+        lInformation.SetLoveAdvances(PlayerParty.PositionID.RIGHT, 3);
+        lInformation.SetLoveAdvances(PlayerParty.PositionID.LEFT, 1);
+        Run("wait 0.1");
+        Assert.Equal(3, Object.FindObjectsOfType(typeof(LoveAdvances)).Length);
+    }
+
+    [Fact]
     public void SuperRareDefeatThatUnlocksAStoryShowsLoveAdvancesOpeningItsDetail()
     {
         EnemyController lLilith = Spawn(7);
@@ -282,5 +294,17 @@ public class MainSoloTests : MainTest
         Assert.True(mHost.IsQuit);
         mHost.Start();
         Assert.Equal(7, PlayerPrefs.GetInt("PunitivePoint"));
+    }
+
+    [Fact]
+    public void AMonsterHitAsTheGameQuitsCountsAsDefeatedEvenPastOneAlreadyDefeated()
+    {
+        EnemyController lFading = Spawn(4), lHit = Spawn(5);
+        lFading.AttackedPlayerID = lHit.AttackedPlayerID = Aya.ID;
+        Enemies.DestroyEnemy(lFading);
+        lFading.gameObject.layer = lHit.gameObject.layer = (int)Game.Layer.ENEMY_DEAD;
+        int lDefeated = Enemies.GetEnemyParam(5).GetCount();
+        Run("quit");
+        Assert.Equal(lDefeated + 1, Enemies.GetEnemyParam(5).GetCount());
     }
 }

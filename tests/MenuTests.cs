@@ -174,6 +174,26 @@ public class MenuTests : MainTest
     }
 
     [Fact]
+    public void GirlsDetailFreesHerPictureAndTheNextGirlKeepsNoneOfHerStoryButtons()
+    {
+        Aya.SetParam(0, 1, ELEMENT_RANK.RANK3, true);
+        Open("Button_Book_Girl");
+        Open("Item_0/Icon/PlayerUI(Clone)");
+        Texture lPicture = GameObject.Find("Menu_PC_Detail/CharacterImage").renderer.material.mainTexture;
+        Assert.NotNull(lPicture);
+        Assert.NotNull(GameObject.Find("Menu_PC_Detail/ScenarioButtonLocator_2/Button_Scenario_002"));
+        Open("Menu_PC_Detail/BACK");
+        Assert.True(lPicture == null);
+
+        // Mio's table ends with RANK1: one story, and Aya's other buttons go.
+        Players.GetPlayer(2).RankUpTable = new[] { new Player.ElementRankSet { Rank = ELEMENT_RANK.RANK2 }, new Player.ElementRankSet { Rank = ELEMENT_RANK.RANK1 } };
+        Assert.Contains(Shown("TextName", "Mio"), Open("Item_1/Icon/PlayerUI(Clone)"));
+        Assert.NotNull(GameObject.Find("Menu_PC_Detail/ScenarioButtonLocator_0/Button_Scenario_000"));
+        Assert.Null(GameObject.Find("Menu_PC_Detail/ScenarioButtonLocator_1/Button_Scenario_001"));
+        Assert.Null(GameObject.Find("Menu_PC_Detail/ScenarioButtonLocator_2/Button_Scenario_002"));
+    }
+
+    [Fact]
     public void MonsterBookPagesTheFoundMonstersMarksTheNewAndTurnsADetailModel()
     {
         Enemy lGoblin = Enemies.GetEnemyParam(4);

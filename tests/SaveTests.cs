@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -71,6 +72,8 @@ public class SaveTests : MainTest
         Assert.Equal("SetAdmobVisiblity(false)", AndroidJNI.Calls.Last());
         Run("wait 2", "tap 240 400", "wait 2");
         Assert.Equal("SetAdmobVisiblity(true)", AndroidJNI.Calls.Last());
+        // Each event's Java strings go with its call, so the phone's 512 local references never fill.
+        for (int i = 0; i < 200; i++) Native.GoogleAnalyticsEvent("In-Main View", "ActiveView", "Stay", 0);
     }
 
     [Fact]
@@ -88,7 +91,12 @@ public class SaveTests : MainTest
         EnemyController lGoblin = Spawn(4);
         Spawn(5, 0);
         lGoblin.transform.localPosition = new Vector3(9, 0.1f, 0);
+        // The device's region changes between the save and the next start.
+        CultureInfo lCulture = CultureInfo.CurrentCulture, lDayFirst = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        lDayFirst.DateTimeFormat.ShortDatePattern = "dd.MM.yyyy";
+        CultureInfo.CurrentCulture = lDayFirst;
         Run("pause", "resume");
+        CultureInfo.CurrentCulture = lCulture;
         DateTime lAvailable = WormHoles.AvailableTime;
 
         mHost.Start();

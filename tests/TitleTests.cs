@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -155,6 +157,18 @@ public class ScenarioRuleTests : HostTest
         Assert.Contains("text: Text = \"a\"", lAfter);
         Assert.Contains("picture: Image0 shows Image_FADE", lAfter);
         Assert.Null(GameObject.Find("ScenarioController/ScenarioImage/FadePanel"));
+    }
+
+    [Theory]
+    [InlineData(global::Scene.SwitchType.FADE)]
+    [InlineData(global::Scene.SwitchType.OVER)]
+    public void SwitchFadesOnlyOnceAPictureBuiltFromItsBaseHasLoaded(Scene.SwitchType iType)
+    {
+        var lParams = (Dictionary<string, ScenarioImages.ImageParam>)typeof(ScenarioImages).GetField("sImageParams", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        lParams["Image_" + iType] = new ScenarioImages.ImageParam { Name = "Image_" + iType, BaseName = "Image_Base", CutRect = new Rect(0, 0, 4, 4) };
+        Scenarios.Play(new Scenario { Scenes = new[] { Scene(iType, 2f, "a") } }, false);
+        Assert.DoesNotContain("text: Text", Run("wait 1.5", "screen"));
+        Assert.Contains("text: Text = \"a\"", Run("wait 1.5", "screen"));
     }
 
     [Fact]

@@ -293,6 +293,8 @@ public class Character : MonoBehaviour
 						Rotate( mNextAction.mVectorParam, mNextAction.mRotateSpeed, false );
 						break;
 					}
+					// The queued action runs once.
+					mNextAction.mType = ActionType.NONE;
 				}
 				else {
 					direction.Normalize();

@@ -44,6 +44,7 @@ public class CharacterImage :  MonoBehaviour
     {
         mRenderer.enabled               = false;
         mRenderer.material.mainTexture  = null;
+        Destroy(mTexture);
         mTexture                        = null;
         if (mWWW != null)
         {

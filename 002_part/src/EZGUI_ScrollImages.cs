@@ -28,6 +28,8 @@ public class EZGUI_ScrollImages : MonoBehaviour {
 	private Vector2 mTotalSize;
 	// 位置
 	private Vector2 mPosition;
+	// An image whose button had not started yet measured zero, so Update sets up again.
+	private bool mIsWaitingImage;
 
 	
 	////////////////////////////////
@@ -42,6 +44,7 @@ public class EZGUI_ScrollImages : MonoBehaviour {
 		// 初期化
 		mImageCount = 0;
 		mTotalSize = Vector2.zero;
+		mIsWaitingImage = false;
 		// 子オブジェクトからスクロール画像を操作
 		foreach (Transform child in transform) {
 			// スクロール画像を取得
@@ -63,6 +66,9 @@ public class EZGUI_ScrollImages : MonoBehaviour {
 			image.RenderSize = RenderSize;
 			// 設定
 			image.Setup();
+			if (!image.GetComponent<UIButton>().Started) {
+				mIsWaitingImage = true;
+			}
 
 			// サイズを取得
 			Vector2 imageSize = image.GetImageSize();
@@ -172,6 +178,9 @@ public class EZGUI_ScrollImages : MonoBehaviour {
 	/// </summary>
 	private void Update()
 	{
+		if (mIsWaitingImage) {
+			Setup();
+		}
 		// 入力情報
 		EL_InputManager.Touch touch = default(EL_InputManager.Touch);
 		// 押されていないなら

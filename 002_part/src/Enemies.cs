@@ -196,9 +196,7 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 		RareUpItemAvailableTime = DateTime.Now.AddSeconds( sRareUpItemAvailableSeconds );
 		--RareUpItemCount;
 		
-		// Returns false on both paths, so a caller cannot tell from the result whether an item was
-		// consumed.
-		return false;
+		return true;
 	}
 
 	public static bool IsExistRevivalTarget(){
@@ -503,8 +501,9 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 		}
 
 		int trashID	= GetTrashID( enemyID );
-		// The replacement is managed, so the display cap can return null here.
+		// The replacement is managed, so the display cap can return null here: nothing replaces it.
 		Transporter tran		= Enemies.Generate( trashID );
+		if( tran == null ){ return; }
 
 		EnemyController controller = tran.GetTarget().GetComponent<EnemyController>();
 		// The replacement records the weak ID plus the previous ID, which revival later reads.
@@ -593,8 +592,8 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 			if( tmpController.gameObject.layer != 16 ){ continue; }
 
 			int index = GetControllerIndex( tmpController );
-			// This return, not continue, ends the whole sweep at the first untracked controller.
-			if( index == -1 ){ return; }
+			// An untracked controller is skipped; the sweep goes on with the rest.
+			if( index == -1 ){ continue; }
 
 			// モンスターの討伐数をインクリメントする
 			Enemy targetEnemy = GetEnemyParam( tmpController.EnemyID );

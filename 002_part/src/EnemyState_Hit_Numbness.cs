@@ -26,7 +26,7 @@ public class EnemyState_Hit_Numbness : EL_FSMState<EnemyState, EnemyController>
 		mAnimation = mController.Model.GetComponent<Animation>();
 		mAnimation.Stop();
 		CapsuleCollider component = mController.GetComponent<CapsuleCollider>();
-		Transform numbnessEffect = Object.Instantiate(instance.NumbnessEffect, mController.transform.position, Quaternion.identity) as Transform;
+		Transform numbnessEffect = mNumbnessEffect = Object.Instantiate(instance.NumbnessEffect, mController.transform.position, Quaternion.identity) as Transform;
 		numbnessEffect.parent = mController.transform;
 		numbnessEffect.localPosition = Vector3.zero;
 		numbnessEffect.localScale += component.bounds.size;
@@ -49,8 +49,7 @@ public class EnemyState_Hit_Numbness : EL_FSMState<EnemyState, EnemyController>
 		if (mSeconds > 0f) {
 			return;
 		}
-		// This field is never assigned here; the spawned effect goes into a local, so this check
-		// finds nothing.
+		// The effect spawned on entry goes with the shake.
 		if (mNumbnessEffect != null) {
 			Object.DestroyImmediate(mNumbnessEffect.gameObject);
 		}

@@ -2,6 +2,7 @@ using UnityEngine;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 /// <summary> ゲームデータ </summary>
@@ -154,10 +155,9 @@ public class GameData : EL_Singleton< GameData > {
 
         // 確率アップクリスタル
         PlayerPrefs.SetInt   ( KEY_RARE_UP_ITEM_PREFIX + "Count", Enemies.RareUpItemCount );
-        // DateTime values are stored with the current culture's ToString and read back with
-        // culture-sensitive Parse, so a device locale change between save and load can make
-        // parsing fail.
-        PlayerPrefs.SetString( KEY_RARE_UP_ITEM_PREFIX + "AvailableTime", Enemies.RareUpItemAvailableTime.ToString() );
+        // DateTime values are stored and read back in the invariant culture, so a device locale
+        // change between save and load does not change them.
+        PlayerPrefs.SetString( KEY_RARE_UP_ITEM_PREFIX + "AvailableTime", Enemies.RareUpItemAvailableTime.ToString( CultureInfo.InvariantCulture ) );
 
         /// プレイヤーデータ＆プレイヤーパーティデータ
 
@@ -170,7 +170,7 @@ public class GameData : EL_Singleton< GameData > {
             // array, so both sides must see the same set of IDs.
             lKey = string.Format( KEY_FORMAT_PLAYER_PREFIX, lPlayers[i].ID );
             PlayerPrefs.SetInt   ( lKey + KEY_TRANSFORM_POINT,        lPlayers[i].GetCurrentTransformPoint() );
-            PlayerPrefs.SetString( lKey + KEY_TRANSFORMATION_TIME,    lPlayers[i].GetTransformationTime().ToString());
+            PlayerPrefs.SetString( lKey + KEY_TRANSFORMATION_TIME,    lPlayers[i].GetTransformationTime().ToString( CultureInfo.InvariantCulture ));
             PlayerPrefs.SetInt   ( lKey + KEY_TRANSFORMATION_COUNT,   lPlayers[i].TransformationCount );
             Player.ElementRankSet lRankSet = lPlayers[i].GetCurrentElementRankSet();
             // A player without a current rank set is saved as RANK1, which matches the default
@@ -212,8 +212,8 @@ public class GameData : EL_Singleton< GameData > {
 
         /// 虹穴データ
         // 現在の虹穴の時間
-        PlayerPrefs.SetString( KEY_CALCULATE_TIME, WormHoles.CalculateTime.ToString() );
-        PlayerPrefs.SetString( KEY_AVAILABLE_TIME, WormHoles.AvailableTime.ToString() );
+        PlayerPrefs.SetString( KEY_CALCULATE_TIME, WormHoles.CalculateTime.ToString( CultureInfo.InvariantCulture ) );
+        PlayerPrefs.SetString( KEY_AVAILABLE_TIME, WormHoles.AvailableTime.ToString( CultureInfo.InvariantCulture ) );
         // 現在の虹穴ＩＤ
         PlayerPrefs.SetInt( KEY_WORMHOLE_ID, WormHoles.CurrentID );
 
@@ -246,7 +246,7 @@ public class GameData : EL_Singleton< GameData > {
 
             PlayerPrefs.SetInt(   lPrefix + KEY_ID           ,   lEnemyController.EnemyID );
             PlayerPrefs.SetInt(   lPrefix + KEY_ORIGINAL_ID  ,   lEnemyController.OriginalID );
-            PlayerPrefs.SetString( lPrefix + KEY_AVAILABLE_TIME,   lEnemyController.AvailableTime.ToString() );
+            PlayerPrefs.SetString( lPrefix + KEY_AVAILABLE_TIME,   lEnemyController.AvailableTime.ToString( CultureInfo.InvariantCulture ) );
             PlayerPrefs.SetInt(   lPrefix + KEY_IS_APPEAR    ,   lIsAppear ? 1 : 0 );
             PlayerPrefs.SetFloat( lPrefix + KEY_POSITION_X   ,   lPosition.x );
             PlayerPrefs.SetFloat( lPrefix + KEY_POSITION_Y   ,   lPosition.y );
@@ -352,7 +352,7 @@ public class GameData : EL_Singleton< GameData > {
         DateTime lAvailableTime;
         // If the expiry string is missing or unparsable, the expiry set by DataReset or at startup
         // is kept.
-        if( DateTime.TryParse( PlayerPrefs.GetString( KEY_RARE_UP_ITEM_PREFIX + "AvailableTime" ), out lAvailableTime ) )
+        if( DateTime.TryParse( PlayerPrefs.GetString( KEY_RARE_UP_ITEM_PREFIX + "AvailableTime" ), CultureInfo.InvariantCulture, DateTimeStyles.None, out lAvailableTime ) )
         {
             Enemies.SetRareUpItemAvailableTime( lAvailableTime );
         }
@@ -370,7 +370,7 @@ public class GameData : EL_Singleton< GameData > {
             lPlayers[i].SetCurrentTransformPoint( PlayerPrefs.GetInt( lKey + KEY_TRANSFORM_POINT, 0 ) );
             // An absent time defaults to now, round-tripped through ToString, so sub-second
             // precision is lost.
-            DateTime lTime = DateTime.Parse( PlayerPrefs.GetString( lKey + KEY_TRANSFORMATION_TIME, DateTime.Now.ToString() ) );
+            DateTime lTime = DateTime.Parse( PlayerPrefs.GetString( lKey + KEY_TRANSFORMATION_TIME, DateTime.Now.ToString( CultureInfo.InvariantCulture ) ), CultureInfo.InvariantCulture );
             lPlayers[i].SetTransformationTime( lTime );
 
             int lElementRank = PlayerPrefs.GetInt( lKey + KEY_ELEMENT_RANK, -1 );
@@ -438,8 +438,8 @@ public class GameData : EL_Singleton< GameData > {
         // case.
         if( lWormholeID != 0 )
         { 
-            WormHoles.SetUp( lWormholeID, DateTime.Parse( PlayerPrefs.GetString( KEY_CALCULATE_TIME ) ),
-                                          DateTime.Parse( PlayerPrefs.GetString( KEY_AVAILABLE_TIME ) ) );
+            WormHoles.SetUp( lWormholeID, DateTime.Parse( PlayerPrefs.GetString( KEY_CALCULATE_TIME ), CultureInfo.InvariantCulture ),
+                                          DateTime.Parse( PlayerPrefs.GetString( KEY_AVAILABLE_TIME ), CultureInfo.InvariantCulture ) );
         }
 
         bool lIsFever = WormHoles.IsFeverTime();
@@ -458,7 +458,7 @@ public class GameData : EL_Singleton< GameData > {
             // trash ID of 7 with an original of 7.
             if( !Enemies.IsTrashID( lID ) )
             {
-                lAvaliableTime = DateTime.Parse(  PlayerPrefs.GetString( lPrefix + KEY_AVAILABLE_TIME ) );
+                lAvaliableTime = DateTime.Parse(  PlayerPrefs.GetString( lPrefix + KEY_AVAILABLE_TIME ), CultureInfo.InvariantCulture );
                 if( ( lAvaliableTime - DateTime.Now ).TotalSeconds <= 0 )
                 {
                     lOriginID = lID;

@@ -81,9 +81,9 @@ public class GameManager : EL_Singleton<GameManager>
         iGameObject.tag = iTag;
 
         // 子のすべてのオブジェクトへタグを設定
-        Transform[] lChilds = iGameObject.GetComponentsInChildren<Transform>();
-        // GetComponentsInChildren includes the root's own Transform and inactive children are
-        // skipped, so the root is tagged twice.
+        Transform[] lChilds = iGameObject.GetComponentsInChildren<Transform>( true );
+        // GetComponentsInChildren includes the root's own Transform and, with true, inactive
+        // children, so the root is tagged twice.
         foreach (Transform lTrans in lChilds) 
         {
             lTrans.tag = iTag;

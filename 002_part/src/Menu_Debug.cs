@@ -388,9 +388,7 @@ public class Menu_Debug : EZGUI_Menu {
 		if (mIsDebugRender) {
 			// 直前と値が変化していたら変更
 			if (fps != mCurrentFPS || samplingLast != mFPS) {
-				// Shows the average from before this frame's update, so a new average appears one
-				// frame late.
-				FPS.Text = string.Format("FPS : {0:000}[{1:000}]", fps, mFPS);
+				FPS.Text = string.Format("FPS : {0:000}[{1:000}]", fps, samplingLast);
 				
 				mCurrentFPS = fps;
 				mFPS = samplingLast;

@@ -80,9 +80,10 @@ public class Menu_PC_Detail : EZGUI_Menu {
 			}
 
 			if (rank_up_table[i].Rank == ELEMENT_RANK.RANK1) {
-				// A RANK1 entry is skipped by advancing i. i can then equal rank_up_table.Length
-				// if RANK1 is the last entry.
-				i++;
+				// A RANK1 entry is skipped by advancing i; a RANK1 last entry ends the buttons.
+				if (++i >= rank_up_table.Length) {
+					break;
+				}
 			}
 
 			int rank = (int)rank_up_table[i].Rank;
@@ -116,6 +117,10 @@ public class Menu_PC_Detail : EZGUI_Menu {
 
 			locator_index++;
 			button_index++;
+		}
+		// Clears the buttons a previous boot left on the locators this player does not use.
+		for (; locator_index < ScenarioButtonLocators.Length; ++locator_index) {
+			RemoveScenarioButton(locator_index);
 		}
 
 		TransformButton.Hide(false);

@@ -99,7 +99,10 @@ public class Native : EL_Singleton<Native>
 		{
 			return;
 		}
+		// The Java string made for the call is freed with its local frame.
+		AndroidJNI.PushLocalFrame(1);
 		AndroidJNI.CallVoidMethod(sReference_Activity, sFunction_AdStoreTrackingEvent, MakeParams(iActionKey));
+		AndroidJNI.PopLocalFrame(IntPtr.Zero);
 	}
 	
 	/// <summary>
@@ -115,7 +118,9 @@ public class Native : EL_Singleton<Native>
 		{
 			return;
 		}
+		AndroidJNI.PushLocalFrame(3);
 		AndroidJNI.CallVoidMethod(sReference_Activity, sFunction_GoogleAnalyticsEvent, MakeParams(iCategory, iAction, iLabel, iValue));
+		AndroidJNI.PopLocalFrame(IntPtr.Zero);
 	}
 
 	/// <summary>
@@ -212,7 +217,7 @@ public class Native : EL_Singleton<Native>
 			}
 			else if(lType == typeof(string))
 			{
-				// Strings become new Java strings; this code never frees these local references.
+				// Strings become new Java strings, local references that the caller's local frame frees.
 				lValue.l = AndroidJNI.NewStringUTF((string)lParam);
 			}
 			else

@@ -93,8 +93,11 @@ public class Player
 				if(RankUpTable[i].Rank == ELEMENT_RANK.RANK1)
 				{
 					// RANK1 is skipped so it shares the next rank's scenario entry;
-					// uiDisplayListID therefore trails i.
-					i++;	
+					// uiDisplayListID therefore trails i. A RANK1 last entry ends the check.
+					if(++i >= RankUpTable.Length)
+					{
+						break;
+					}
 				}
 				
 				int lRank = (int)RankUpTable[i].Rank;

@@ -325,7 +325,7 @@ public class ScenarioImage : MonoBehaviour
 				break;
 			case 1:
 				// フェード中に画像読込み
-				if (mUnloadOperation == null || mUnloadOperation.isDone) {
+				if (mLoadImageName == null && (mUnloadOperation == null || mUnloadOperation.isDone)) {
 					mUnloadOperation = null;
 					++mCurrentStep;
 				}
@@ -363,7 +363,7 @@ public class ScenarioImage : MonoBehaviour
 				break;
 			case 1:
 				// 読込みが終わるまでフェード
-				if (mUnloadOperation == null || mUnloadOperation.isDone) {
+				if (mLoadImageName == null && (mUnloadOperation == null || mUnloadOperation.isDone)) {
 					SwapImage();
 					mUnloadOperation = null;
 					++mCurrentStep;

@@ -14,9 +14,9 @@ public class UI_ElementIcon : MonoBehaviour {
 		RemoveIcon();
 		
 		mIcon = (UIButton)Instantiate(Icons[(int)iType], Vector3.zero, Quaternion.identity);
-		mIcon.transform.parent = this.transform;
 		// Keeps the prefab's own scale after reparenting under this transform.
 		Vector3 psc = mIcon.transform.localScale;
+		mIcon.transform.parent = this.transform;
 		mIcon.transform.localPosition = Vector3.zero;
 		mIcon.transform.localRotation = Quaternion.identity;
 		mIcon.transform.localScale = psc;

@@ -142,12 +142,13 @@ public class UI_Information : MonoBehaviour {
 	
 	public void SetLoveAdvances(PlayerParty.PositionID iPositionID, int iPlayerID) {
 		
-		// Any gauge already in this slot is destroyed first; its list entry becomes null once
-		// Unity destroys it, freeing the entry.
+		// Any gauge already in this slot is destroyed first and its entry freed at once, as the
+		// destroy itself waits for the end of the frame.
 		for (int i = 0; i < mLoveAdvancesList.Length; i++) {
 			LoveAdvances tLovead = mLoveAdvancesList[i];
 			if (tLovead != null && tLovead.GetPartyPosition() == iPositionID) {
 				Destroy(tLovead.transform.parent.gameObject);
+				mLoveAdvancesList[i] = null;
 				break;
 			}
 		}

@@ -38,6 +38,7 @@ public class UI_PlayerIcon : MonoBehaviour
 			Destroy( mPlayerUI );
 			mPlayerUI = null;
 		}
+		IsNone = true;
 
 		if( iID > 0 )
 		{
@@ -65,8 +66,7 @@ public class UI_PlayerIcon : MonoBehaviour
 			}
 		}
 
-		// PlayerID is updated even when the prefab fails to load, and IsNone is not set back to
-		// true.
+		// PlayerID is updated even when the prefab fails to load; IsNone then stays true.
 		PlayerID = iID;
 	}
 	public void SetEnable(bool iEnable)

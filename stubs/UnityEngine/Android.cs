@@ -1,5 +1,6 @@
 // Stand-in for the phone's Java side (AndroidJNI, jvalue): lookups answer non-zero handles, strings are kept by
-// handle, and CallVoidMethod records the call and prints the method's name and its arguments.
+// handle and count as local references until their local frame is popped (past 512 the phone aborts), and
+// CallVoidMethod records the call and prints the method's name and its arguments.
 using System;
 using System.Collections.Generic;
 
@@ -39,7 +40,16 @@ namespace UnityEngine
         public static IntPtr NewGlobalRef(IntPtr obj) { return obj; }
         /// <summary>The handle keeps "name signature".</summary>
         public static IntPtr GetMethodID(IntPtr clazz, string name, string sig) { return Handle(name + " " + sig); }
-        public static IntPtr NewStringUTF(string bytes) { return Handle(bytes); }
+        static int sLocalReferences;
+        static readonly Stack<int> sLocalFrames = new Stack<int>();
+
+        public static IntPtr NewStringUTF(string bytes)
+        {
+            if (++sLocalReferences > 512) throw new InvalidOperationException("JNI ERROR: local reference table overflow (max=512)");
+            return Handle(bytes);
+        }
+        public static int PushLocalFrame(int capacity) { sLocalFrames.Push(sLocalReferences); return 0; }
+        public static IntPtr PopLocalFrame(IntPtr result) { sLocalReferences = sLocalFrames.Pop(); return result; }
 
         /// <summary>Arguments are read by the method's signature: Z as bool, I as int, an object as the string it holds.</summary>
         public static void CallVoidMethod(IntPtr obj, IntPtr methodID, jvalue[] args)
