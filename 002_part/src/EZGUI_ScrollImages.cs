@@ -28,7 +28,7 @@ public class EZGUI_ScrollImages : MonoBehaviour {
 	private Vector2 mTotalSize;
 	// 位置
 	private Vector2 mPosition;
-	// An image whose button had not started yet measured zero, so Update sets up again.
+	// An image whose button had not started yet measured zero when Setup ran.
 	private bool mIsWaitingImage;
 
 	
@@ -44,7 +44,6 @@ public class EZGUI_ScrollImages : MonoBehaviour {
 		// 初期化
 		mImageCount = 0;
 		mTotalSize = Vector2.zero;
-		mIsWaitingImage = false;
 		// 子オブジェクトからスクロール画像を操作
 		foreach (Transform child in transform) {
 			// スクロール画像を取得
@@ -178,8 +177,10 @@ public class EZGUI_ScrollImages : MonoBehaviour {
 	/// </summary>
 	private void Update()
 	{
+		// By the first update every image has started, so they are measured once more.
 		if (mIsWaitingImage) {
 			Setup();
+			mIsWaitingImage = false;
 		}
 		// 入力情報
 		EL_InputManager.Touch touch = default(EL_InputManager.Touch);
