@@ -23,8 +23,8 @@ public static partial class Scenes
         {
             foreach (string lStart in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
                 for (DirectoryInfo d = new DirectoryInfo(lStart); d != null; d = d.Parent)
-                    if (Directory.Exists(Path.Combine(d.FullName, "002_part", "data"))) return Path.Combine(d.FullName, "002_part", "data");
-            throw new DirectoryNotFoundException("002_part/data");
+                    if (File.Exists(Path.Combine(d.FullName, "data", "GameStrings.xml"))) return Path.Combine(d.FullName, "data");
+            throw new DirectoryNotFoundException("data");
         }
     }
 

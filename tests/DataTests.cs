@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The game's data in 002_part/data, imported into its singletons as the scenes do.
+/// The game's data in data/, imported into its singletons as the scenes do.
 /// </summary>
 public class DataTests : EngineTest
 {
