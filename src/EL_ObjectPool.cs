@@ -23,10 +23,10 @@ public class EL_ObjectPool<T_TYPE> : EL_Singleton<EL_ObjectPool<T_TYPE>>
 
   public static GameObject Generate( GameObject iResource, Vector3 iPosition, Quaternion iRotation )
   {
-    GameObject gameObject = Instantiate( iResource, iPosition, iRotation ) as GameObject;
+    GameObject instance = Instantiate( iResource, iPosition, iRotation ) as GameObject;
     // All generated objects are children of the pool object, so the count is just its child count.
-    gameObject.transform.parent = sTransform;
-    return gameObject;
+    instance.transform.parent = sTransform;
+    return instance;
   }
 
   public static void Clear()

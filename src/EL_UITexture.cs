@@ -116,9 +116,9 @@ public class EL_UITexture : MonoBehaviour
 		lVertices[2].y = lVertices[0].y;
 		lVertices[3].x = lVertices[2].x;
 		lVertices[3].y = lVertices[1].y;
-		for (int lData = 0; lData < 4; lData++)
+		for (int i = 0; i < 4; i++)
 		{
-		    lVertices[lData].z = 0.0f;
+		    lVertices[i].z = 0.0f;
 		}
 
 		lUVs[0].x = 0.0f; lUVs[0].y = 1.0f;
