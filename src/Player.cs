@@ -85,7 +85,7 @@ public class Player
 		Scenario[] lScenarios = Scenarios.GetScenarios(ID);
 		if(lScenarios != null && 0 < lScenarios.Length)
 		{
-			int uiDisplayListID = 0;
+			int lScenarioIndex = 0;
 			// 全ランクループ
 			for(int i = 0; i < RankUpTable.Length; i++)
 			{
@@ -93,7 +93,7 @@ public class Player
 				if(RankUpTable[i].Rank == ELEMENT_RANK.RANK1)
 				{
 					// RANK1 is skipped so it shares the next rank's scenario entry;
-					// uiDisplayListID therefore trails i. A RANK1 last entry ends the check.
+					// lScenarioIndex therefore trails i. A RANK1 last entry ends the check.
 					if(++i >= RankUpTable.Length)
 					{
 						break;
@@ -105,11 +105,11 @@ public class Player
 				bool lIsUnlockedItem = (lRank >= 1 && lRank <= (int)CurrentElementRank);
 				// lScenarios needs an entry for each table row that is not skipped, or the index
 				// runs past its end.
-				if(lIsUnlockedItem && lScenarios[uiDisplayListID].IsNew())
+				if(lIsUnlockedItem && lScenarios[lScenarioIndex].IsNew())
 				{
 					return true;
 				}
-				uiDisplayListID++;
+				lScenarioIndex++;
 			}
 		}
 		return false;
@@ -151,8 +151,7 @@ public class Player
 	/// <param name='iExp'>加算値</param>
 	public bool AddExp(int iExp)
 	{
-		int lCurrentExp = CurrentExp;
-		SetExp(lCurrentExp + iExp);
+		SetExp(CurrentExp + iExp);
 		int lCurrentRankIndex = (int)CurrentElementRank;
 		// The rank enum value is used as an index into RankUpTable, so row n holds the threshold
 		// for leaving rank n.

@@ -40,8 +40,7 @@ public class Players : EL_XMLImportSingleton<Players>
 	/// </summary>
 	public static int AddTransformationItem(int iCount)
 	{
-		int aOriginal = TransformationItemCount;
-		SetTransformationItemCount(Mathf.Clamp(aOriginal + iCount, 0, ITEM_MAX));
+		SetTransformationItemCount(Mathf.Clamp(TransformationItemCount + iCount, 0, ITEM_MAX));
 		
 		return TransformationItemCount;
 	}
@@ -87,17 +86,17 @@ public class Players : EL_XMLImportSingleton<Players>
 		UnityEngine.Object aObject = Resources.Load(string.Format(PLAYER_PATH_FORMAT + aState, iPC_ID));
 		if(aObject == null) return null;
 		
-		GameObject aXWork = (GameObject)Instantiate(aObject);
-		PlayerController aController = aXWork.GetComponent<PlayerController>();
+		GameObject aPlayerObject = (GameObject)Instantiate(aObject);
+		PlayerController aController = aPlayerObject.GetComponent<PlayerController>();
 		
 		aController.PositionID = iPositionID;
 		aController.PlayerID = iPC_ID;
-		PlayerParty.Set(iPositionID, aXWork.transform, aPlayerWork);
+		PlayerParty.Set(iPositionID, aPlayerObject.transform, aPlayerWork);
 		if (aState == TRANSFORM_STATE_AFTER) PlayerParty.SetTransformEffect(iPositionID);
 
 		aObject = null;
 		
-		return aXWork;
+		return aPlayerObject;
 	}
 
 	public static void RunTransformationSequence(PlayerParty.PositionID iPositionID)
