@@ -311,8 +311,7 @@ public class PlayerParty : EL_Singleton<PlayerParty>
 		{
 			lRank = ELEMENT_RANK.TEAM;
 		}
-		ELEMENT_TYPE lElementType = lPlayer.Element;
-		Magics.SetCurrentID(lElementType, lRank);
+		Magics.SetCurrentID(lPlayer.Element, lRank);
 	}
 	
 	/// <summary>
