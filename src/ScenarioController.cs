@@ -208,9 +208,9 @@ public class ScenarioController : MonoBehaviour
 		Image.Terminate();
 
 		// Textures added through AddTexture are owned here and destroyed when the scenario ends.
-		foreach (Texture2D aIterator in mTextures.Values)
+		foreach (Texture2D aTexture in mTextures.Values)
 		{
-			Destroy(aIterator);
+			Destroy(aTexture);
 		}
 		mTextures.Clear();
 		
