@@ -232,7 +232,7 @@ public class Player
 	/// <returns>現在の変身状態</returns>
 	public string GetTransformState()
 	{
-		return GetCurrentTransformationSeconds() > 0 ? "B" : "A";
+		return GetCurrentTransformationSeconds() > 0 ? Players.TRANSFORM_STATE_AFTER : Players.TRANSFORM_STATE_BEFORE;
 	}
 	
 	/// <summary>
