@@ -198,7 +198,7 @@ public class Menu_Monster : EZGUI_Menu {
 
         // This holds the number of enemies, not the number of pages; the page count is worked out
         // from it below.
-        int PageMax = Enemies.EnemyParams.Length;
+        int enemyCount = Enemies.EnemyParams.Length;
 
         // 前ページボタン
         if (iButton.name == BUTTON_PREV)
@@ -207,7 +207,7 @@ public class Menu_Monster : EZGUI_Menu {
             if (mPageNumber > 1) {
                 --mPageNumber;
             } else {
-                mPageNumber = Mathf.CeilToInt(PageMax / (float)UIEnemyList.Length);
+                mPageNumber = Mathf.CeilToInt(enemyCount / (float)UIEnemyList.Length);
             }
             UpdateListItems();
             UpdatePageNo();
@@ -217,7 +217,7 @@ public class Menu_Monster : EZGUI_Menu {
         // 次ページボタン
         if (iButton.name == BUTTON_NEXT)
         {
-            if (mPageNumber < Mathf.CeilToInt(PageMax / (float)UIEnemyList.Length))
+            if (mPageNumber < Mathf.CeilToInt(enemyCount / (float)UIEnemyList.Length))
             {
                 ++mPageNumber;
             }
@@ -249,13 +249,13 @@ public class Menu_Monster : EZGUI_Menu {
 
             // The list item is found by walking up from the pressed button; both branches below
             // read its EnemyIndex, so an icon button must sit under a UI_ListItem_Monster.
-            UI_ListItem_Monster tangible = GetListItem(iButton);
+            UI_ListItem_Monster listItem = GetListItem(iButton);
 
             if (enemyData.IsNew())
             {
-                if (tangible != null)
+                if (listItem != null)
                 {
-                    tangible.RemoveNewIcon();
+                    listItem.RemoveNewIcon();
                 }
 
                 // The NEW flag is cleared before the child menu boots, so the list refresh below
@@ -267,14 +267,14 @@ public class Menu_Monster : EZGUI_Menu {
             if (enemyData.Type == ENEMY_TYPE.SUPERRARE)
             {
                 // スペシャルレアモンスターの場合は３Ｄモデル閲覧画面へ
-                Monster_SRare.EnemyIndex = tangible.EnemyIndex; // 選択したIdxを渡す
+                Monster_SRare.EnemyIndex = listItem.EnemyIndex; // 選択したIdxを渡す
                 BootChild(Monster_SRare);
                 UpdateListItems(); // NEWを消したので表示を更新する
             }
             else
             {
                 // それ以外の詳細を表示
-                Monster_Detail.EnemyIndex = tangible.EnemyIndex; // 選択したモンスターのIdxを渡す
+                Monster_Detail.EnemyIndex = listItem.EnemyIndex; // 選択したモンスターのIdxを渡す
                 BootChild(Monster_Detail);
                 UpdateListItems(); // NEWを消したので表示を更新する
             }

@@ -82,8 +82,7 @@ public class Menu_Monster_SRare : EZGUI_Menu
         // There is one NEW slot per scenario locator; slots without a NEW icon stay null.
         mNewIcons = new GameObject[ScenarioButtonLocators.Length];
 
-        int id = enemyData.CharacterID;
-        StandingPicture.Load(id, false);
+        StandingPicture.Load(enemyData.CharacterID, false);
         TextNo.Text = string.Format("No.{0:000}", (EnemyIndex + 1));
         TextName.Text = enemyData.Name;
         TextExplanatory.Text = enemyData.Description;
@@ -129,28 +128,28 @@ public class Menu_Monster_SRare : EZGUI_Menu
             bool is_scn_button = i < enemyData.ScenarioUnlockCounts.Length &&
                 (enemyData.GetCount() >= enemyData.ScenarioUnlockCounts[i] || GameManager.IsAllUnlock());
             Transform resource_button_scn = is_scn_button ? ScenarioButtons[i] : UnlockButton;
-            Transform scn = (Transform)Instantiate(resource_button_scn, Vector3.zero, Quaternion.identity);
-            Vector3 scale = scn.localScale;
+            Transform button = (Transform)Instantiate(resource_button_scn, Vector3.zero, Quaternion.identity);
+            Vector3 scale = button.localScale;
             // Buttons from the previous boot are removed before the new one is placed, so repeated
             // boots do not stack buttons.
             if (ScenarioButtonLocators[i].GetChildCount() != 0)
             {
                 GameManager.DestroyChild(ScenarioButtonLocators[i]);
             }
-            scn.parent = ScenarioButtonLocators[i];
-            scn.localPosition = Vector3.zero;
-            scn.localRotation = Quaternion.identity;
-            scn.localScale = scale;
-            scn.GetComponent<UIButton>().Hide(false);
+            button.parent = ScenarioButtonLocators[i];
+            button.localPosition = Vector3.zero;
+            button.localRotation = Quaternion.identity;
+            button.localScale = scale;
+            button.GetComponent<UIButton>().Hide(false);
 
             if (is_scn_button)
             {
                 // The name carries the 3-digit locator index, which OnButtonPressed parses back
                 // into the scenario index.
-                scn.name = BUTTON_SCENARIO_PREFIX + string.Format("{0:000}", i);
+                button.name = BUTTON_SCENARIO_PREFIX + string.Format("{0:000}", i);
                 // 子供からEZGUI_Buttonを外していたのを再度付与している
                 // なので可変長メニューの設定を追加している（現状ここだけ異常通知されてた）
-                scn.GetComponent<EZGUI_Button>().SetUp();
+                button.GetComponent<EZGUI_Button>().SetUp();
                 // NEW表示
                 Scenario currentScn = Scenarios.GetScenarios(enemyData.CharacterID)[i];
                 if (currentScn.IsNew()) {
@@ -204,11 +203,11 @@ public class Menu_Monster_SRare : EZGUI_Menu
             mMonster.transform.parent = MonsterLocator;
             mMonster.transform.localPosition = Vector3.zero;// モンスター単位のオフセット
             // Every Offset3Ds entry that matches this id is added, so duplicate entries add up.
-            foreach (var off in Offset3Ds)
+            foreach (var offset in Offset3Ds)
             {
-                if (off.ID == enemyData.ID)
+                if (offset.ID == enemyData.ID)
                 {
-                    mMonster.transform.localPosition += off.Offset;
+                    mMonster.transform.localPosition += offset.Offset;
                 }
             }
             // チャージ量が表示されてしまうので数値指定回転じゃなくて生成直後のをそのまま使う
@@ -350,11 +349,11 @@ public class Menu_Monster_SRare : EZGUI_Menu
     /// </summary>
     private void OnUIOffButtonPressed()
     {
-        foreach(var go in GUIOffs)
+        foreach(var sprite in GUIOffs)
         {
-            if(go != null)
+            if(sprite != null)
             {
-                go.Hide(mIsUIOff);
+                sprite.Hide(mIsUIOff);
             }
         }
 
