@@ -346,19 +346,19 @@ public class Menu_Main : EZGUI_Menu
         // parse as an integer or has no matching crystal is ignored.
         if (mIsExpandedWormHoles && name != null)
         {
-            var ID = 0;
-            if (int.TryParse(name, out ID))
+            var wormHoleID = 0;
+            if (int.TryParse(name, out wormHoleID))
             {
-                var wormHole = WormHoles.GetWormHole(ID);
+                var wormHole = WormHoles.GetWormHole(wormHoleID);
                 if (wormHole != null)
                 {
                     mConfirmationInfo = new ConfirmationInfo();
-                    mConfirmationInfo.UseCrystal(WormHoles.GetWormHole(ID).ID);
+                    mConfirmationInfo.UseCrystal(WormHoles.GetWormHole(wormHoleID).ID);
 
                     // AvailableSeconds is truncated to whole minutes; 7200 seconds gives 120
                     // minutes, which is then shown as 2 with the hour string, while 3599 seconds
                     // shows as 59 with the minute string.
-                    var useMinutes = (int)WormHoles.GetWormHole(ID).AvailableSeconds / 60;
+                    var useMinutes = (int)WormHoles.GetWormHole(wormHoleID).AvailableSeconds / 60;
                     var gsMinID = "Dialog_CrystalUse_Minutes";
                     // Only whole hours are shown once the time reaches an hour, so 90 minutes is
                     // displayed as 1.
@@ -649,7 +649,7 @@ public class Menu_Main : EZGUI_Menu
         var activePos = PlayerParty.ActivePosition;
         foreach (PlayerParty.PositionID posID in PlayerParty.PartyPositions)
         {
-            var playerIndex = PlayerParty.GetPlayerID(posID);
+            var playerID = PlayerParty.GetPlayerID(posID);
 
             var player = PlayerParty.PartyPlayers[posID];
             // PositionID values are taken to start at 1, so LEFT, CENTER and RIGHT map to UI array
@@ -672,13 +672,13 @@ public class Menu_Main : EZGUI_Menu
                 // The stored ID starts at -1 and is reset to -1 for empty slots, so the first
                 // frame a member appears, or a different member takes the slot, rebuilds the
                 // gauge, icon and element.
-                if (mPartyPlayerIDMap[posID] != playerIndex)
+                if (mPartyPlayerIDMap[posID] != playerID)
                 {
                     TransformationGages[uiIndex].Hide(false);
                     TransformationGages[uiIndex].GetComponent<TransformationGage>().ResetGage();
                     TransformationGageWindows[uiIndex].Hide(false);
                     PlayerIconWindows[uiIndex].Hide(false);
-                    mPartyPlayerIDMap[posID] = playerIndex;
+                    mPartyPlayerIDMap[posID] = playerID;
                     // Clearing the cached state forces the transform-state check below to refresh
                     // the icon on this same frame.
                     mPartyTransformStateMap[posID] = string.Empty;
@@ -686,7 +686,7 @@ public class Menu_Main : EZGUI_Menu
                     // zero.
                     TransformationGages[uiIndex].Value = 1;
                     mTransformPointMap[posID] = 0;
-                    PlayerIcons[uiIndex].SetPlayerID(playerIndex, player.GetTransformState());
+                    PlayerIcons[uiIndex].SetPlayerID(playerID, player.GetTransformState());
                     // The element icon is only redrawn when the element differs from the last one
                     // drawn in this slot; -1 from Awake ensures the first draw.
                     if (mElementTypeStates[uiIndex] != (int)player.Element)
@@ -795,14 +795,14 @@ public class Menu_Main : EZGUI_Menu
         ViewModeEnable(false);
 
         // レアが逃げたらメッセージを表示
-        var supers = GameObject.FindGameObjectsWithTag("Enemy_Rare");
+        var rares = GameObject.FindGameObjectsWithTag("Enemy_Rare");
         // Rare enemies already marked as trash show the revival prompt with its message.
-        foreach (var non in supers)
+        foreach (var enemyObject in rares)
         {
-            var nonSuper = non.GetComponent<EnemyController>();
-            if (nonSuper != null && nonSuper.IsTrash())
+            var rareEnemy = enemyObject.GetComponent<EnemyController>();
+            if (rareEnemy != null && rareEnemy.IsTrash())
             {
-                Enemies.IsTrashID(nonSuper.EnemyID);
+                Enemies.IsTrashID(rareEnemy.EnemyID);
                 TryReviveItemButton.Hide(false);
                 TryReviveItemText.Hide(false);
                 TryReviveItemText.Text = GameStrings.GetString("Message_TryRevivalItem");
@@ -810,14 +810,14 @@ public class Menu_Main : EZGUI_Menu
         }
 
         // スーパーレアが逃げたらメッセージ表示
-        var specials = GameObject.FindGameObjectsWithTag("Enemy_SuperRare");
+        var superRares = GameObject.FindGameObjectsWithTag("Enemy_SuperRare");
         // Super rare trash shows the prompt too but leaves the text unchanged.
-        foreach (var non in specials)
+        foreach (var enemyObject in superRares)
         {
-            var nonSpecial = non.GetComponent<EnemyController>();
-            if (nonSpecial != null && nonSpecial.IsTrash())
+            var superRareEnemy = enemyObject.GetComponent<EnemyController>();
+            if (superRareEnemy != null && superRareEnemy.IsTrash())
             {
-                Enemies.IsTrashID(nonSpecial.EnemyID);
+                Enemies.IsTrashID(superRareEnemy.EnemyID);
                 TryReviveItemButton.Hide(false);
                 TryReviveItemText.Hide(false);
             }
