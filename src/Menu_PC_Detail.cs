@@ -94,20 +94,20 @@ public class Menu_PC_Detail : EZGUI_Menu {
 			// Locked entries get a copy of UnlockButton. Its name still carries the index, and
 			// OnButtonPressed reads that index.
 			Transform original = unlocked ? ScenarioButtons[button_index] : UnlockButton;
-			Transform obj = (Transform)Object.Instantiate(original, Vector3.zero, Quaternion.identity);
+			Transform button = (Transform)Object.Instantiate(original, Vector3.zero, Quaternion.identity);
 			// The prefab's scale is kept across reparenting. Position and rotation are reset to
 			// the locator's origin.
-			Vector3 scale = obj.localScale;
-			obj.parent = ScenarioButtonLocators[locator_index];
-			obj.localPosition = Vector3.zero;
-			obj.localRotation = Quaternion.identity;
-			obj.localScale = scale;
+			Vector3 scale = button.localScale;
+			button.parent = ScenarioButtonLocators[locator_index];
+			button.localPosition = Vector3.zero;
+			button.localRotation = Quaternion.identity;
+			button.localScale = scale;
 			// The name encodes the locator index in three digits, e.g. "Button_Scenario_007".
 			// OnButtonPressed parses it back and uses it as the scenario index.
-			obj.name = BUTTON_SCENARIO_PREFIX + string.Format("{0:000}", locator_index);
+			button.name = BUTTON_SCENARIO_PREFIX + string.Format("{0:000}", locator_index);
 
 			if (unlocked) {
-				obj.GetComponent<EZGUI_Button>().SetUp();
+				button.GetComponent<EZGUI_Button>().SetUp();
 			}
 
 			// scenarios is indexed by button_index, and button_index always equals locator_index.
@@ -143,19 +143,19 @@ public class Menu_PC_Detail : EZGUI_Menu {
 	}
 
 	private void CreateNewIcon (int iLocatorIndex) {
-		Transform obj = (Transform)Object.Instantiate(NewIcon);
-		obj.parent = ScenarioButtonLocators[iLocatorIndex];
+		Transform newIcon = (Transform)Object.Instantiate(NewIcon);
+		newIcon.parent = ScenarioButtonLocators[iLocatorIndex];
 
 		Vector3 position = Vector3.zero;
 		position.x = -30f;
 		position.y = 35f;
 		position.z = -5f;
-		obj.localPosition = position;
+		newIcon.localPosition = position;
 
-		obj.localRotation = Quaternion.Euler(0, 0, 45f);
+		newIcon.localRotation = Quaternion.Euler(0, 0, 45f);
 
 		// Kept per locator so the NEW badge can be destroyed once its scenario is played.
-		mNewIcons[iLocatorIndex] = obj.gameObject;
+		mNewIcons[iLocatorIndex] = newIcon.gameObject;
 	}
 
 	public override void Terminate () {

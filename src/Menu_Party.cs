@@ -93,16 +93,16 @@ public class Menu_Party : EZGUI_Menu {
 		else {
 			// Any button other than page switching is blocked while a slot is empty. The dialog
 			// reports how many slots are empty.
-			int slot_count = 0;
-			foreach (UI_PlayerIcon iIcon in mPartyIconMap.Values) {
-				if (Players.GetPlayer(iIcon.PlayerID) == null) {
-					slot_count++;
+			int empty_slot_count = 0;
+			foreach (UI_PlayerIcon icon in mPartyIconMap.Values) {
+				if (Players.GetPlayer(icon.PlayerID) == null) {
+					empty_slot_count++;
 				}
 			}
 
-			if (slot_count > 0) {
+			if (empty_slot_count > 0) {
 				string message = GameStrings.GetString("Message_PartyAddCharactor");
-				GUIManager.OpenDialogOK(gameObject, string.Format(message, slot_count));
+				GUIManager.OpenDialogOK(gameObject, string.Format(message, empty_slot_count));
 				return;
 			}
 		}
@@ -171,21 +171,21 @@ public class Menu_Party : EZGUI_Menu {
 	// パーティ情報の更新
 	// iInitialized : 初期化時は PlayerParty から取得、以後は項目から取得
 	private void UpdatePartyPlayers (bool iInitialized) {
-		foreach (PlayerParty.PositionID i in mPartyIconMap.Keys) {
+		foreach (PlayerParty.PositionID position_id in mPartyIconMap.Keys) {
 			// On boot the IDs come from PlayerParty. Afterwards they come from the icons, which
 			// hold the unsaved edits.
 			int player_id = iInitialized
-				? PlayerParty.GetPlayerID(i) : mPartyIconMap[i].PlayerID;
+				? PlayerParty.GetPlayerID(position_id) : mPartyIconMap[position_id].PlayerID;
 
-			UI_PlayerIcon icon = mPartyIconMap[i];
+			UI_PlayerIcon icon = mPartyIconMap[position_id];
 
 			// Label arrays are indexed by (int)PositionID - 1, so the position values must run 1
 			// to 3. IDs of 0 or below mean an empty slot.
-			PartyPCNames[(int)i - 1].Hide((player_id <= 0));
-			PartyPCRanks[(int)i - 1].Hide((player_id <= 0));
-			PartyPCExps[(int)i - 1].Hide((player_id <= 0));
-			PartyPCExpGages[(int)i - 1].Hide((player_id <= 0));
-			PartyPCExpWindows[(int)i - 1].Hide((player_id <= 0));
+			PartyPCNames[(int)position_id - 1].Hide((player_id <= 0));
+			PartyPCRanks[(int)position_id - 1].Hide((player_id <= 0));
+			PartyPCExps[(int)position_id - 1].Hide((player_id <= 0));
+			PartyPCExpGages[(int)position_id - 1].Hide((player_id <= 0));
+			PartyPCExpWindows[(int)position_id - 1].Hide((player_id <= 0));
 
 			if (player_id > 0) {
 				icon.SetPlayerID(player_id, "A");
@@ -194,14 +194,14 @@ public class Menu_Party : EZGUI_Menu {
 
 				Player player = Players.GetPlayer(player_id);
 				if (player != null) {
-					PartyPCNames[(int)i - 1].Text = player.Name;
-					PartyPCRanks[(int)i - 1].Text = string.Format("Lv.{0:0}", (int)player.CurrentElementRank);
+					PartyPCNames[(int)position_id - 1].Text = player.Name;
+					PartyPCRanks[(int)position_id - 1].Text = string.Format("Lv.{0:0}", (int)player.CurrentElementRank);
 
 					int point = player.GetNextElementRankSet().UnlockPoints;
 					ELEMENT_RANK rank = player.GetNextElementRankSet().Rank;
-					PartyPCExps[(int)i - 1].Text
+					PartyPCExps[(int)position_id - 1].Text
 						= string.Format("Exp {0:0}/{1:0}", (rank == player.CurrentElementRank) ? point : player.CurrentExp, point);
-					PartyPCExpGages[(int)i - 1].Value = 1f - player.GetExpRate();
+					PartyPCExpGages[(int)position_id - 1].Value = 1f - player.GetExpRate();
 				}
 			}
 			else {
@@ -209,7 +209,7 @@ public class Menu_Party : EZGUI_Menu {
 			}
 
 			// Only the active slot shows its cursor.
-			mPartyCursorMap[i].Hide(! (i == mActivePartyIcon.PositionID));
+			mPartyCursorMap[position_id].Hide(! (position_id == mActivePartyIcon.PositionID));
 		}
 	}
 
@@ -244,7 +244,6 @@ public class Menu_Party : EZGUI_Menu {
 		}
 
 		PlayerParty.Activate(mActivePartyIcon.PositionID);
-		UI_Information information = GameObject.FindGameObjectWithTag("UI_Information").GetComponent<UI_Information>();
-		information.TrackingLoveAdvances();
+		GameObject.FindGameObjectWithTag("UI_Information").GetComponent<UI_Information>().TrackingLoveAdvances();
 	}
 }
