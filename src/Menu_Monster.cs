@@ -196,8 +196,7 @@ public class Menu_Monster : EZGUI_Menu {
         // 一発目こっちに来る
         base.OnButtonPressed(iButton);
 
-        // This holds the number of enemies, not the number of pages; the page count is worked out
-        // from it below.
+        // The page count is worked out from the enemy count below.
         int enemyCount = Enemies.EnemyParams.Length;
 
         // 前ページボタン

@@ -225,7 +225,7 @@ public class Menu_PC : EZGUI_Menu {
 
 		UI_PlayerIcon icon = iItem.Icon.GetComponent<UI_PlayerIcon>();
 		icon.CallbackTarget = gameObject;
-		icon.SetPlayerID(player.ID, "A");
+		icon.SetPlayerID(player.ID, Players.TRANSFORM_STATE_BEFORE);
 		icon.SetUnlocked(is_unlocked);
 
 		iItem.ElementIcon.RemoveIcon();

@@ -149,7 +149,7 @@ public class Menu_Party : EZGUI_Menu {
 		// that slot receives the previous occupant.
 		int current_player_id = mActivePartyIcon.PlayerID;
 
-		mActivePartyIcon.SetPlayerID(iIcon.PlayerID, "A");
+		mActivePartyIcon.SetPlayerID(iIcon.PlayerID, Players.TRANSFORM_STATE_BEFORE);
 		mActivePartyIcon.SetUnlocked(true);
 		mActivePartyIcon.SetEnable(true);
 
@@ -159,7 +159,7 @@ public class Menu_Party : EZGUI_Menu {
 			}
 
 			if (mPartyIconMap[position_id].PlayerID == mActivePartyIcon.PlayerID) {
-				mPartyIconMap[position_id].SetPlayerID(current_player_id, "A");
+				mPartyIconMap[position_id].SetPlayerID(current_player_id, Players.TRANSFORM_STATE_BEFORE);
 				mPartyIconMap[position_id].SetUnlocked(true);
 				mPartyIconMap[position_id].SetEnable(true);
 			}
@@ -188,7 +188,7 @@ public class Menu_Party : EZGUI_Menu {
 			PartyPCExpWindows[(int)position_id - 1].Hide((player_id <= 0));
 
 			if (player_id > 0) {
-				icon.SetPlayerID(player_id, "A");
+				icon.SetPlayerID(player_id, Players.TRANSFORM_STATE_BEFORE);
 				icon.SetUnlocked(true);
 				icon.SetEnable(true);
 
@@ -226,7 +226,7 @@ public class Menu_Party : EZGUI_Menu {
 				Player player = players[player_index];
 				bool is_unlocked = (player.IsUnLocked || GameManager.IsAllUnlock());
 
-				icon.SetPlayerID(player.ID, "A");
+				icon.SetPlayerID(player.ID, Players.TRANSFORM_STATE_BEFORE);
 				icon.SetUnlocked(is_unlocked);
 				icon.SetEnable(is_unlocked);
 			}
