@@ -237,17 +237,17 @@ public class Tutorial : EL_Singleton<Tutorial> {
 	*/
 	private void GenerateEnemy(int iID, int iCount) {
 		for(int i = 0; i < iCount; i++) {
-			Transporter tTrans = Enemies.Generate(iID);
-			if (tTrans != null) {
+			Transporter tTransporter = Enemies.Generate(iID);
+			if (tTransporter != null) {
 				// Gives each practice monster an AvailableTime of 180 seconds from now.
-				tTrans.GetTarget().GetComponent<EnemyController>().AvailableTime = System.DateTime.Now.AddSeconds(180.0);
+				tTransporter.GetTarget().GetComponent<EnemyController>().AvailableTime = System.DateTime.Now.AddSeconds(180.0);
 				// Places the monster 1 to 5 units from the origin in a random direction on the
 				// horizontal plane.
 				Vector3 pos = Vector3.forward * UnityEngine.Random.Range(1.0f, 5.0f);
 				pos = Quaternion.Euler(0.0f, UnityEngine.Random.Range(0.0f, 360.0f), 0.0f) * pos;
-				tTrans.transform.localPosition = pos;
-				tTrans.Transport();
-				WormHoles.CreateWormHoleEffect(tTrans.transform.position);
+				tTransporter.transform.localPosition = pos;
+				tTransporter.Transport();
+				WormHoles.CreateWormHoleEffect(tTransporter.transform.position);
 			}
 		}
 	}

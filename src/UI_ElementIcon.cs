@@ -15,11 +15,11 @@ public class UI_ElementIcon : MonoBehaviour {
 		
 		mIcon = (UIButton)Instantiate(Icons[(int)iType], Vector3.zero, Quaternion.identity);
 		// Keeps the prefab's own scale after reparenting under this transform.
-		Vector3 psc = mIcon.transform.localScale;
+		Vector3 prefabScale = mIcon.transform.localScale;
 		mIcon.transform.parent = this.transform;
 		mIcon.transform.localPosition = Vector3.zero;
 		mIcon.transform.localRotation = Quaternion.identity;
-		mIcon.transform.localScale = psc;
+		mIcon.transform.localScale = prefabScale;
 		
 	}
 	

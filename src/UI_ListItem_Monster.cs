@@ -69,19 +69,19 @@ public class UI_ListItem_Monster : MonoBehaviour {
 		// ID 5 loads "Objects/MonsterUIs/MonsterUI_005"; if no such resource exists, the old icon
 		// is still removed and no new one is made.
 		string path = string.Format(PATH_MONSTER_UI_PREFIX, iID);
-		Transform trans1 = (Transform)Resources.Load(path, typeof(Transform));
-		if (trans1 != null) {
-			Transform trans2 = (Transform)Instantiate(trans1);
+		Transform prefab = (Transform)Resources.Load(path, typeof(Transform));
+		if (prefab != null) {
+			Transform icon = (Transform)Instantiate(prefab);
 			// Keeps the prefab's scale after reparenting under IconLocator.
-			Vector3 sc = trans2.localScale;
-			trans2.name = PREFIX_BUTTON_MONSTER_ICON + string.Format("{0:000}", iID);
-			trans2.parent = IconLocator;
-			trans2.localPosition = Vector3.zero;
-			trans2.localRotation = Quaternion.identity;
-			trans2.localScale = sc;
-			mMonsterIcon = trans2.GetComponent<UIButton>();
+			Vector3 scale = icon.localScale;
+			icon.name = PREFIX_BUTTON_MONSTER_ICON + string.Format("{0:000}", iID);
+			icon.parent = IconLocator;
+			icon.localPosition = Vector3.zero;
+			icon.localRotation = Quaternion.identity;
+			icon.localScale = scale;
+			mMonsterIcon = icon.GetComponent<UIButton>();
 			mMonsterIcon.GetComponent<EZGUI_Button>().SetUp();
-			trans1 = null;
+			prefab = null;
 		}
 	}
 	
