@@ -80,7 +80,7 @@ public class TransformationGage : MonoBehaviour
 			return;
 		}
 		// 変身後はこれ以降無し
-		if (mTargetPlayer.GetTransformState() == "B") {
+		if (mTargetPlayer.GetTransformState() == Players.TRANSFORM_STATE_AFTER) {
 			return;
 		}
 		// ゲージが満タンになった瞬間

@@ -10,7 +10,7 @@ public class ViewPunitivePoint : MonoBehaviour
 	{
 		mPunitivePoint = -1;
 		// Seven digits, the width of 9999999.
-		UIPunitivePoints.SetMaxLength( 9999999.ToString().Length );
+		UIPunitivePoints.SetMaxLength( PunitivePoint.MAX.ToString().Length );
 		UIPunitivePoints.SetWidth( 20, 1 );
 	}
 	private void Update()

@@ -79,9 +79,8 @@ public class WormHoles : EL_Singleton<WormHoles>
 	}
 	public static int AddSpecialCrystal(int iCount)
 	{
-		int	count = SpecialCrystalCount;
 		// Keeps the count within 0 to ITEM_MAX.
-		SetSpecialCrystalCount( Mathf.Clamp( count + iCount, 0, ITEM_MAX ) );
+		SetSpecialCrystalCount( Mathf.Clamp( SpecialCrystalCount + iCount, 0, ITEM_MAX ) );
 		return SpecialCrystalCount;
 	}
 
@@ -256,7 +255,7 @@ public class WormHoles : EL_Singleton<WormHoles>
 			// Enemy
 			Transporter	transporter = null;
 			// Enemies are not generated beyond 30 on the field, but the interval is still used up.
-			if( Enemies.AppearCount < 30 )
+			if( Enemies.AppearCount < Enemies.ENEMY_MAX )
 			{
 				transporter = Enemies.Generate( CalculateTime );
 			}
