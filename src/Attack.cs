@@ -29,11 +29,11 @@ public class Attack : MonoBehaviour {
 			if( !( ( PlayerParty.GetActivePlayer().GetCurrentTransformationSeconds() > 0 ) && PlayerParty.IsTransformedPlayer( PlayerParty.ActivePosition ) ) ) {
 				Transform hiteffect = (Transform)Instantiate( EL_Singleton< Enemies >.GetInstance().HitEffectRare, controller.transform.position, Quaternion.identity );	// 当たったエフェクトの生成.
 				// 大きさの変更
-				Vector3 ft = hiteffect.localScale;
+				Vector3 scale = hiteffect.localScale;
 				// The effect is stretched to the collider height plus 0.5 so it covers the whole
 				// enemy.
-				ft.y = ( controller.GetComponent< CapsuleCollider >().bounds.size.y+0.5f );
-				hiteffect.localScale = ft;
+				scale.y = ( controller.GetComponent< CapsuleCollider >().bounds.size.y+0.5f );
+				hiteffect.localScale = scale;
 
 				mInformation.RareHit();
 				return;
@@ -93,7 +93,7 @@ public class Attack : MonoBehaviour {
 		mElementType = Magics.GetCurrentMagic().Element;				// エレメントタイプの取得.
 
 		// 情報クラスの参照を取得.
-		mInformation = GameObject.FindGameObjectWithTag ("UI_Information").GetComponent<UI_Information>() as UI_Information;
+		mInformation = GameObject.FindGameObjectWithTag ("UI_Information").GetComponent<UI_Information>();
 	}
 
 	// 当たった時の処理.

@@ -43,7 +43,7 @@ public class BackGroundChanger : MonoBehaviour {
 					string path;					//パス変数
 					Transform original;	//参照変数
 					Transform go;					//インスタンス変数
-		Vector3 tmp;	//座標移動用			
+		Vector3 scale;	//座標移動用			
 		
 	
 		path = GeneratePath(PATH_BG_UPPER_PREFIX);		//パス生成
@@ -52,16 +52,16 @@ public class BackGroundChanger : MonoBehaviour {
 		// because parenting can change localScale.
 		go = Instantiate(original) as Transform;
 		
-		tmp = go.localScale;										//大きさを保存
+		scale = go.localScale;										//大きさを保存
 		GameManager.DestroyChild( BG_Locator_Upper );			//古いのを破棄
 		go.parent = BG_Locator_Upper;								//親の付与
 		go.localPosition = Vector3.zero;						//オリジンの位置をゲームのオリジンへ合わせる
 		go.localRotation = Quaternion.identity;					//向きのリセット
-		go.localScale = tmp;												//大きさの復帰
+		go.localScale = scale;												//大きさの復帰
 	
 		//下初期化
 		original = null;
-		tmp  = Vector3.zero;
+		scale  = Vector3.zero;
 		path = "";
 
 		
@@ -69,16 +69,16 @@ public class BackGroundChanger : MonoBehaviour {
 		original = (Transform)Resources.Load( path, typeof(Transform) );
 		go = Instantiate(original) as Transform;
 		
-		tmp = go.localScale;										//大きさを保存
+		scale = go.localScale;										//大きさを保存
 		GameManager.DestroyChild( BG_Locator_Lower );			//古いのを破棄
 		go.parent = BG_Locator_Lower;								//親の付与
 		go.localPosition = Vector3.zero;						//オリジンの位置をゲームのオリジンへ合わせる
 		go.localRotation = Quaternion.identity;					//向きのリセット
-		go.localScale = tmp;												//大きさの復帰
+		go.localScale = scale;												//大きさの復帰
 
 		//メモリ解放
 		original = null;
-		tmp  = Vector3.zero;
+		scale  = Vector3.zero;
 		path = "";
 		
 		//メモリ開放
