@@ -157,8 +157,8 @@ public class Crystal : MonoBehaviour
 
 			EL_Singleton<SE>.GetInstance().PlayLevalUpSound();
 
-			var UI_infomation = GameObject.FindGameObjectWithTag("UI_Information").GetComponent<UI_Information>();
-            UI_infomation.SetLoveAdvances(mPartyPosition, mPlayerID);
+			var information = GameObject.FindGameObjectWithTag("UI_Information").GetComponent<UI_Information>();
+            information.SetLoveAdvances(mPartyPosition, mPlayerID);
 		} 
 
 		// The crystal sound plays on every normal pickup, whether or not there was a level-up.
@@ -210,8 +210,7 @@ public class Crystal : MonoBehaviour
 		Vector3 velocity = Vector3.zero;
 		// velocity starts at zero every frame, so it only shows this frame's step; once that step
 		// is small enough, the orb counts as arrived.
-		Vector3 position = Vector3.SmoothDamp(mEffect.position, mToPosition, ref velocity, mSpead * Time.deltaTime, MaxSpead);
-		mEffect.position = position;
+		mEffect.position = Vector3.SmoothDamp(mEffect.position, mToPosition, ref velocity, mSpead * Time.deltaTime, MaxSpead);
 
 
 		// 集合場所に到達

@@ -110,13 +110,13 @@ public class EZGUI_ScrollImages : MonoBehaviour {
 		// Yも制限をかける
 		mPosition.y = Mathf.Clamp(mPosition.y, -RenderSize.y, mTotalSize.y);
 		
-		Vector2 fromP = mPosition;
+		Vector2 imagePosition = mPosition;
 		// 画像の位置を再設定する
 		for (int i = 0; i < mImageCount; i++) {
-			mImages[i].SetPosition(fromP);
+			mImages[i].SetPosition(imagePosition);
 			// Images are stacked downward in index order, each one offset by the heights of the
 			// images above it.
-			fromP.y -= mImages[i].GetImageSize().y;
+			imagePosition.y -= mImages[i].GetImageSize().y;
 		}
 	}
 	
