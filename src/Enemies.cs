@@ -104,9 +104,9 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 		
 		// The first set whose type matches wins; if no set matches, the original ID comes back
 		// unchanged.
-		foreach( TrashMonstorIDSet tmpTrashData in sTrashMonstorIDs ){
-			if( tmpTrashData.Enemytype == param.Type ){
-				return tmpTrashData.TrashMonstorID;
+		foreach( TrashMonstorIDSet trashIDSet in sTrashMonstorIDs ){
+			if( trashIDSet.Enemytype == param.Type ){
+				return trashIDSet.TrashMonstorID;
 			}
 		}
 		
@@ -116,8 +116,8 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 	//-----------------------------------------------------------
 	public static bool IsTrashID( int iID )
 	{
-		foreach( TrashMonstorIDSet tmpTrashData in sTrashMonstorIDs ){
-			if( tmpTrashData.TrashMonstorID == iID ){ return true; }
+		foreach( TrashMonstorIDSet trashIDSet in sTrashMonstorIDs ){
+			if( trashIDSet.TrashMonstorID == iID ){ return true; }
 		}
 		
 		return false;
@@ -448,11 +448,11 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 			// Caps apply only to non-weak IDs; weak monsters already on the field still count
 			// toward the cap because the counts include them.
 			if( !IsTrashID( iID ) && param.Type == ENEMY_TYPE.RARE ){
-				int tmpRare = GetRareCount( true );
-				if( tmpRare >= sRareMonstorMax ){ return null; }
+				int rareCount = GetRareCount( true );
+				if( rareCount >= sRareMonstorMax ){ return null; }
 			}else if( !IsTrashID( iID ) && param.Type == ENEMY_TYPE.SUPERRARE ){
-				int tmpSuperRare = GetSuperRareCount( true );
-				if( tmpSuperRare >= sSuperRareMonstorMax ){ return null; }
+				int superRareCount = GetSuperRareCount( true );
+				if( superRareCount >= sSuperRareMonstorMax ){ return null; }
 			}
 		}
 
@@ -461,14 +461,14 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 		// フィールドに敵を生成する.
 		GameObject enemyObj			= (GameObject)GameObject.Instantiate( resource );
 		resource					= null;
-		EnemyController enemy		= enemyObj.GetComponent<EnemyController>();
-		enemy.SetUp( param.ID, -1 );
+		EnemyController enemyController	= enemyObj.GetComponent<EnemyController>();
+		enemyController.SetUp( param.ID, -1 );
 
 		// インスタンスをリストに追加する（管理対象の敵のみ）.
 		if( iIsManagement ){
 			// Safe from overflow only because AppearCount is checked against the array length at
 			// the top.
-			EnemyControllers[AppearCount]	= enemy;
+			EnemyControllers[AppearCount]	= enemyController;
 			AppearCount++;
 		}
 		
@@ -476,13 +476,13 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 	}
 
 	public static int GetRareCount( bool iIncludeTrash ){
-		GameObject[] tmpRareObjects = GameObject.FindGameObjectsWithTag( "Enemy_Rare" );
-		return GetEnemyControllerCount( tmpRareObjects, iIncludeTrash );
+		GameObject[] rareObjects = GameObject.FindGameObjectsWithTag( "Enemy_Rare" );
+		return GetEnemyControllerCount( rareObjects, iIncludeTrash );
 	}
 
 	public static int GetSuperRareCount( bool iIncludeTrash ){
-		GameObject[] tmpSuperRareObjects = GameObject.FindGameObjectsWithTag( "Enemy_SuperRare" );
-		return GetEnemyControllerCount( tmpSuperRareObjects, iIncludeTrash );
+		GameObject[] superRareObjects = GameObject.FindGameObjectsWithTag( "Enemy_SuperRare" );
+		return GetEnemyControllerCount( superRareObjects, iIncludeTrash );
 	}
 
 	//-----------------------------------------------------------
@@ -555,10 +555,10 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 		{
 			// With a party of matching elements every member gets a crystal; only the LEFT
 			// position adds defeat points, so they are not counted more than once.
-			foreach( PlayerParty.PositionID tmpPartyPosition in PlayerParty.PartyPositions ){
-				bool isFriend = false;
-				if( tmpPartyPosition == PlayerParty.PositionID.LEFT ){ isFriend = true; }
-				CreateCrystal( tmpPartyPosition, iController, isFriend );
+			foreach( PlayerParty.PositionID partyPosition in PlayerParty.PartyPositions ){
+				bool addPunitivePoint = false;
+				if( partyPosition == PlayerParty.PositionID.LEFT ){ addPunitivePoint = true; }
+				CreateCrystal( partyPosition, iController, addPunitivePoint );
 			}
 		}
 		else
@@ -585,47 +585,47 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 	 * 強制終了時の残存モンスターを除去する
 	 */
 	public static void OnQuitPreviousSave(){
-		EnemyController[] tmpControllers = ( EnemyController[])UnityEngine.Object.FindObjectsOfType( typeof(EnemyController) );
+		EnemyController[] controllers = ( EnemyController[])UnityEngine.Object.FindObjectsOfType( typeof(EnemyController) );
 		
-		foreach( EnemyController tmpController in tmpControllers ){
-			// Only objects on layer 16 are processed.
-			if( tmpController.gameObject.layer != 16 ){ continue; }
+		foreach( EnemyController controller in controllers ){
+			// Only objects on the ENEMY_DEAD layer are processed.
+			if( controller.gameObject.layer != (int)Game.Layer.ENEMY_DEAD ){ continue; }
 
-			int index = GetControllerIndex( tmpController );
+			int index = GetControllerIndex( controller );
 			// An untracked controller is skipped; the sweep goes on with the rest.
 			if( index == -1 ){ continue; }
 
 			// モンスターの討伐数をインクリメントする
-			Enemy targetEnemy = GetEnemyParam( tmpController.EnemyID );
+			Enemy targetEnemy = GetEnemyParam( controller.EnemyID );
 			targetEnemy.AddCount(1);
 			
 			// 経験値を加算する
 			if( PlayerParty.IsSameElements ){
-				foreach( Player tmpPlayer in PlayerParty.PartyPlayers.Values ){
-					AddExperienceToPlayer( tmpPlayer, targetEnemy );
+				foreach( Player player in PlayerParty.PartyPlayers.Values ){
+					AddExperienceToPlayer( player, targetEnemy );
 				}
 			}else{
-				Player targetPlayer = Players.GetPlayer( tmpController.AttackedPlayerID );
+				Player targetPlayer = Players.GetPlayer( controller.AttackedPlayerID );
 				AddExperienceToPlayer( targetPlayer, targetEnemy );
 			}
 			PunitivePoint.Add( targetEnemy.Exp );
 			
 			RemoveController(index);
-			GameManager.SetTagRecursively( tmpController.gameObject, "Enemy_Destroyed" );
-			GameObject.Destroy( tmpController.gameObject );
+			GameManager.SetTagRecursively( controller.gameObject, "Enemy_Destroyed" );
+			GameObject.Destroy( controller.gameObject );
 		}
 	}
 
 	//-----------------------------------------------------------
 	private static void AddExperienceToPlayer( Player iPlayer, Enemy iEnemy ){
-		float tmpBonusRate = 1.0f;
+		float bonusRate = 1.0f;
 		
 		if( PlayerParty.IsSameElements ){
 			// The bonus rate applies to experience only when the party's elements all match.
-			tmpBonusRate = BonusPointRate;
+			bonusRate = BonusPointRate;
 		}
 		
-		iPlayer.AddExp( (int)(iEnemy.Exp * tmpBonusRate) );
+		iPlayer.AddExp( (int)(iEnemy.Exp * bonusRate) );
 		
 		// Transform points are added only while no transformation is active.
 		if( iPlayer.GetCurrentTransformationSeconds() <= 0 ){
@@ -650,17 +650,17 @@ public class Enemies : EL_XMLImportSingleton<Enemies>
 			Enemy enemy = EnemyParams[i];
 			if( enemy.GetCount() == 0 ){ continue; }
 
-			Scenario[] sc = Scenarios.GetScenarios( enemy.CharacterID );
-			if( sc == null ){ continue; }
+			Scenario[] scenarios = Scenarios.GetScenarios( enemy.CharacterID );
+			if( scenarios == null ){ continue; }
 
 			int count = enemy.GetCount();
 			int[] unlockCounts = enemy.ScenarioUnlockCounts;
-			for( int j=0; j<sc.Length; ++j ){
+			for( int j=0; j<scenarios.Length; ++j ){
 				// Scenes beyond the configured thresholds are never checked.
 				if( j >= unlockCounts.Length ){ break; }
 
 				bool advance = count >= unlockCounts[ j ];
-				if( advance && sc[ j ].IsNew() ){ return true; }
+				if( advance && scenarios[ j ].IsNew() ){ return true; }
 			}
 		}
 		return false;
