@@ -51,11 +51,11 @@ using System.Xml.Serialization;
 
 	//-----------------------------------------------------------
 	public int AddCount( int iCount ) {
-		int tmpCount = GetCount();
-		SetCount( tmpCount + iCount );
+		int beforeCount = GetCount();
+		SetCount( beforeCount + iCount );
 
 		// Returns the amount actually added after clamping, e.g. adding 5 at 997 returns 2.
-		return GetCount() - tmpCount;
+		return GetCount() - beforeCount;
 	}
 
 	//-----------------------------------------------------------

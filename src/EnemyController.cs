@@ -139,8 +139,7 @@ public class EnemyController : MonoBehaviour
 				Renderer trashRenderer = Model.GetComponentInChildren<Renderer>();
 				Vector3 position = trashRenderer.bounds.center + Vector3.up * 0.2f;
 				Transform effect = (Transform)Instantiate( EL_Singleton<Enemies>.GetInstance().DeathEffectTrash, position, Quaternion.identity );
-				Vector3 scale = trashRenderer.bounds.size * 0.6f;
-				effect.localScale = scale;
+				effect.localScale = trashRenderer.bounds.size * 0.6f;
 			}
 			
 			Destroy(gameObject);

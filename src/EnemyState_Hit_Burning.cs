@@ -17,17 +17,16 @@ public class EnemyState_Hit_Burning : EL_FSMState<EnemyState, EnemyController>
 		mController = GetFSM().GetTarget();
 		mController.Model.animation.Stop();
 		Vector3 position = mController.transform.position;
-		Enemies instance = EL_Singleton<Enemies>.GetInstance();
-		Transform deathEffect = instance.DeathEffect;
-		Object.Instantiate(deathEffect, position, Quaternion.identity);
-		CapsuleCollider captureCollider = mController.GetComponent<CapsuleCollider>();
-		mBurningEffect = Object.Instantiate(instance.BurningEffect, position, Quaternion.identity) as Transform;
+		Enemies enemies = EL_Singleton<Enemies>.GetInstance();
+		Object.Instantiate(enemies.DeathEffect, position, Quaternion.identity);
+		CapsuleCollider capsuleCollider = mController.GetComponent<CapsuleCollider>();
+		mBurningEffect = Object.Instantiate(enemies.BurningEffect, position, Quaternion.identity) as Transform;
 		mBurningEffect.parent   = mController.transform;
 		mBurningEffect.localPosition = Vector3.zero;
 		mBurningEffect.rotation      = Quaternion.identity;
 		// Scaled from the world-space collider bounds, so the flame covers the enemy at 1.5 times
 		// its size whatever its model scale.
-		mBurningEffect.localScale    = captureCollider.bounds.size * 1.5f;
+		mBurningEffect.localScale    = capsuleCollider.bounds.size * 1.5f;
 		mBurningEffect.animation.wrapMode = WrapMode.Loop;
 		// Billboard with X and Z locked, so the flame only turns about Y to face the camera.
 		Billboard billboard = mBurningEffect.gameObject.AddComponent<Billboard>();

@@ -12,32 +12,29 @@ public class EnemyState_Hit_KnockUp : EL_FSMState<EnemyState, EnemyController>
 	{
 		mController = GetFSM().GetTarget();
 		mController.Model.animation.Stop();
-		Vector3 vec = mController.transform.position;
-		Enemies instance = EL_Singleton<Enemies>.GetInstance();
-		Transform deathEffect = instance.DeathEffect;
-		Object.Instantiate(deathEffect, vec, Quaternion.identity);
+		Vector3 position = mController.transform.position;
+		Object.Instantiate(EL_Singleton<Enemies>.GetInstance().DeathEffect, position, Quaternion.identity);
 		Vector3 eulerAngles = mController.transform.localRotation.eulerAngles;
-		CapsuleCollider component = mController.GetComponent<CapsuleCollider>();
+		CapsuleCollider capsuleCollider = mController.GetComponent<CapsuleCollider>();
 		// Direction 2 means the capsule lies along Z, so tipping over turns about Z; otherwise
 		// about X.
-		if (component.direction == 2) {
+		if (capsuleCollider.direction == 2) {
 			eulerAngles.z -= 90f;
 		} else {
 			eulerAngles.x -= 90f;
 		}
 		// The collider is toggled off and on around the rotation so it picks up the new pose.
-		component.enabled = false;
+		capsuleCollider.enabled = false;
 		mController.transform.localRotation = Quaternion.Euler(eulerAngles);
-		component.enabled = true;
-		Vector3 vector3 = vec - mController.AttackedPosition;
-		vector3.Normalize();
-		float num = Vector3.Distance(vec, mController.AttackedPosition);
+		capsuleCollider.enabled = true;
+		Vector3 force = position - mController.AttackedPosition;
+		force.Normalize();
+		float distance = Vector3.Distance(position, mController.AttackedPosition);
 		// Closer hits launch harder; distance is clamped to 1..3, so horizontal speed runs 3 to 1
 		// and vertical 5 to 1.67, before AttackedPower.
-		vector3 *= 3f / Mathf.Clamp(num, 1f, 3f);
-		vector3.y = 5f / Mathf.Clamp(num, 1f, 3f);
-		Rigidbody rigidbody = mController.GetComponent<Rigidbody>();
-		rigidbody.velocity = vector3 * mController.AttackedPower;
+		force *= 3f / Mathf.Clamp(distance, 1f, 3f);
+		force.y = 5f / Mathf.Clamp(distance, 1f, 3f);
+		mController.GetComponent<Rigidbody>().velocity = force * mController.AttackedPower;
 	}
 
 	public override void Execute()

@@ -6,7 +6,7 @@ public class EnemyState_Hit_Numbness : EL_FSMState<EnemyState, EnemyController>
 	private Vector3 mPositionB;
 	private Vector3 mBackupPosition;
 	private Animation mAnimation;
-	private float mSpead;
+	private float mPhase;
 	private float mSeconds = 500f / 1000f;
 	private EnemyController mController;
 	private Transform mNumbnessEffect;
@@ -18,18 +18,17 @@ public class EnemyState_Hit_Numbness : EL_FSMState<EnemyState, EnemyController>
 	public override void Enter()
 	{
 		mController = GetFSM().GetTarget();
-		Enemies instance = EL_Singleton<Enemies>.GetInstance();
-		Transform deathEffect = instance.DeathEffect;
-		Object.Instantiate(deathEffect, mController.transform.position, Quaternion.identity);
+		Enemies enemies = EL_Singleton<Enemies>.GetInstance();
+		Object.Instantiate(enemies.DeathEffect, mController.transform.position, Quaternion.identity);
 		mController.CharacterComponent.Stop();
 		mBackupPosition = mController.Model.localPosition;
 		mAnimation = mController.Model.GetComponent<Animation>();
 		mAnimation.Stop();
-		CapsuleCollider component = mController.GetComponent<CapsuleCollider>();
-		Transform numbnessEffect = mNumbnessEffect = Object.Instantiate(instance.NumbnessEffect, mController.transform.position, Quaternion.identity) as Transform;
+		CapsuleCollider capsuleCollider = mController.GetComponent<CapsuleCollider>();
+		Transform numbnessEffect = mNumbnessEffect = Object.Instantiate(enemies.NumbnessEffect, mController.transform.position, Quaternion.identity) as Transform;
 		numbnessEffect.parent = mController.transform;
 		numbnessEffect.localPosition = Vector3.zero;
-		numbnessEffect.localScale += component.bounds.size;
+		numbnessEffect.localScale += capsuleCollider.bounds.size;
 		mPositionA = mBackupPosition;
 		mPositionA.x -= 0.05f;
 		mPositionB = mBackupPosition;
@@ -43,9 +42,9 @@ public class EnemyState_Hit_Numbness : EL_FSMState<EnemyState, EnemyController>
 		mSeconds -= Time.deltaTime;
 		// Squaring the growing phase makes the sine speed up, so the jitter between the two
 		// offsets gets faster over time.
-		mSpead += Time.deltaTime * 150f;
+		mPhase += Time.deltaTime * 150f;
 		// Shakes the model 0.05 units either side of where it stood on entry.
-		mController.Model.localPosition = Vector3.Lerp(mPositionA, mPositionB, Mathf.Sin(mSpead * mSpead));
+		mController.Model.localPosition = Vector3.Lerp(mPositionA, mPositionB, Mathf.Sin(mPhase * mPhase));
 		if (mSeconds > 0f) {
 			return;
 		}

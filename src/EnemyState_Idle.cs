@@ -29,12 +29,12 @@ public class EnemyState_Idle : EL_FSMState<EnemyState, EnemyController>
 		if (mSuperRareEffect != null) {
 			return;
 		}
-		Enemies component = EL_Singleton<Enemies>.GetInstance();
-		Transform ret = Object.Instantiate(component.RareEffect) as Transform;
-		ret.parent      = controller.transform;
-		ret.localPosition = Vector3.zero;
-		ret.localRotation = Quaternion.identity;
-		mSuperRareEffect = ret;
+		Enemies enemies = EL_Singleton<Enemies>.GetInstance();
+		Transform effect = Object.Instantiate(enemies.RareEffect) as Transform;
+		effect.parent      = controller.transform;
+		effect.localPosition = Vector3.zero;
+		effect.localRotation = Quaternion.identity;
+		mSuperRareEffect = effect;
 	}
 
 	public override void Execute()

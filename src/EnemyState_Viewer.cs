@@ -14,20 +14,20 @@ public class EnemyState_Viewer : EL_FSMState<EnemyState, EnemyController>
 		Object.Destroy(gameObject.GetComponent<Rigidbody>());
 		Object.Destroy(gameObject.GetComponent<Collider>());
 		gameObject.layer = (int)Game.Layer.UI;
-		Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>();
+		Transform[] transforms = gameObject.GetComponentsInChildren<Transform>();
 		// Layers are not inherited, so every child is moved to the UI layer too.
-		for (int i = 0; i < componentsInChildren.Length; ++i) {
-			componentsInChildren[i].gameObject.layer = gameObject.layer;
+		for (int i = 0; i < transforms.Length; ++i) {
+			transforms[i].gameObject.layer = gameObject.layer;
 		}
 	}
 
 	public override void Execute()
 	{
 		EnemyController target			  = GetFSM().GetTarget();
-		Character component              = target.CharacterComponent;
+		Character character              = target.CharacterComponent;
 		// Run each frame so the character stays still in the viewer.
-		component.ResetMotion();
-		component.Stop();
+		character.ResetMotion();
+		character.Stop();
 	}
 
 	public override void Exit()

@@ -20,10 +20,10 @@ public class EnemyState_Walk : EL_FSMState<EnemyState, EnemyController>
 
 	public override void Execute()
 	{
-		EnemyController source = GetFSM().GetTarget();
-		Character component = source.CharacterComponent;
-		if (!component.IsMove()) {
-			source.ChangeFSMState(EnemyState.IDLE);
+		EnemyController controller = GetFSM().GetTarget();
+		Character character = controller.CharacterComponent;
+		if (!character.IsMove()) {
+			controller.ChangeFSMState(EnemyState.IDLE);
 		}
 	}
 
