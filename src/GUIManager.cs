@@ -38,13 +38,13 @@ public class GUIManager : EL_Singleton<GUIManager>
 
 	private void ResolutionAdjustment()
 	{
-		Vector3 vector3 = new Vector3(1, 1, 1);
+		Vector3 scale = new Vector3(1, 1, 1);
 		// Only X is scaled, by the screen aspect over the base aspect; a 16:9 screen with a 4:3
 		// base gives about 1.33.
-		vector3.x = ((float)Screen.width / (float)Screen.height) / (BasedResolution.x / BasedResolution.y);
-		transform.localScale = vector3;
+		scale.x = ((float)Screen.width / (float)Screen.height) / (BasedResolution.x / BasedResolution.y);
+		transform.localScale = scale;
 		// Children receive the same X factor; those without a handler are ignored.
-		gameObject.BroadcastMessage("OnResolutionAdjustment", vector3.x, SendMessageOptions.DontRequireReceiver);
+		gameObject.BroadcastMessage("OnResolutionAdjustment", scale.x, SendMessageOptions.DontRequireReceiver);
 	}
 
 	protected override void Initialize()

@@ -444,7 +444,7 @@ public class GameData : EL_Singleton< GameData > {
 
         bool lIsFever = WormHoles.IsFeverTime();
         // 30 is the fixed upper bound on controller slots that Load reads back.
-        for( int i = 0; i < 30; ++i )
+        for( int i = 0; i < Enemies.ENEMY_MAX; ++i )
         {
             string lPrefix = string.Format( KEY_FORMAT_ENEMY_CONTROLLER_PREFIX, i );
 
@@ -476,18 +476,18 @@ public class GameData : EL_Singleton< GameData > {
             lRotation.z = PlayerPrefs.GetFloat ( lPrefix + KEY_ROTATION_Z, 0f );
 
             // x位置確認
-            int lFlag = lPosition.x < 0 ? -1 : 1;
+            int lSign = lPosition.x < 0 ? -1 : 1;
             // This keeps the saved sign but forces the magnitude into 1..5. For example, -0.3
             // becomes -1 and 8 becomes 5, so a restored enemy is never nearer than 1 unit on each
             // horizontal axis.
-            lPosition.x = Mathf.Clamp( Mathf.Abs( lPosition.x ), 1f, 5f ) * lFlag;
+            lPosition.x = Mathf.Clamp( Mathf.Abs( lPosition.x ), 1f, 5f ) * lSign;
 
             // y位置確認
             lPosition.y = Mathf.Max( lPosition.y, 0.1f );
 
             // z位置確認
-            lFlag = lPosition.z < 0 ? -1 : 1;
-            lPosition.z = Mathf.Clamp( Mathf.Abs( lPosition.z ), 1f, 5f ) * lFlag;
+            lSign = lPosition.z < 0 ? -1 : 1;
+            lPosition.z = Mathf.Clamp( Mathf.Abs( lPosition.z ), 1f, 5f ) * lSign;
 
             int    lIsAppear = PlayerPrefs.GetInt   ( lPrefix + KEY_IS_APPEAR );
             // 出現している
