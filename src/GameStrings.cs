@@ -51,10 +51,10 @@ public class GameStrings : EL_XMLImportSingleton< GameStrings > {
         sGameStringMap = new Dictionary< string, GameString >();
 
         // ゲーム文字列数分マップに格納
-        foreach ( GameString image in GameStringList )
+        foreach ( GameString lGameString in GameStringList )
         {
             // Dictionary.Add throws on a duplicate ID, so every ID in the XML must be unique.
-            sGameStringMap.Add( image.ID, image );
+            sGameStringMap.Add( lGameString.ID, lGameString );
         }
     }
 

@@ -312,18 +312,18 @@ public class Menu_Debug : EZGUI_Menu {
 		// An instant FPS from one frame; 0.02 s gives 50.
 		int fps = (int)(1.0f / Time.deltaTime);
 		// Holds the previous average until a full window of 60 samples is collected.
-		int samplingLast = mFPS;
+		int averageFPS = mFPS;
 		// FPSのサンプリング
 		mFPSSamples[mFPSIndex] = fps;
 		++mFPSIndex;
 		if (mFPSIndex >= FPS_SAMPLING_COUNT) {
 			// サンプル値を平均する
-			samplingLast = 0;
+			averageFPS = 0;
 			for (int i=0; i < FPS_SAMPLING_COUNT; ++i) {
-				samplingLast += mFPSSamples[i];
+				averageFPS += mFPSSamples[i];
 			}
 			// Integer average over 60 frames; the remainder is truncated.
-			samplingLast /= FPS_SAMPLING_COUNT;
+			averageFPS /= FPS_SAMPLING_COUNT;
 			mFPSIndex = 0;
 		}
 
@@ -387,11 +387,11 @@ public class Menu_Debug : EZGUI_Menu {
 		EnemyCount.Hide(!mIsDebugRender);
 		if (mIsDebugRender) {
 			// 直前と値が変化していたら変更
-			if (fps != mCurrentFPS || samplingLast != mFPS) {
-				FPS.Text = string.Format("FPS : {0:000}[{1:000}]", fps, samplingLast);
+			if (fps != mCurrentFPS || averageFPS != mFPS) {
+				FPS.Text = string.Format("FPS : {0:000}[{1:000}]", fps, averageFPS);
 				
 				mCurrentFPS = fps;
-				mFPS = samplingLast;
+				mFPS = averageFPS;
 			}
 			
 			int currentCount = Enemies.AppearCount;

@@ -179,7 +179,7 @@ public class Menu_Gacha : EZGUI_Menu {
 		Player[] players = new Player[characterIDs.Length];
 		int[] rates = new int[characterIDs.Length];
 		int ratesTotal = 0;
-		int rateCurrent = 0;
+		int lockedCount = 0;
 		foreach (int id in characterIDs) {
 			// 未開放のＩＤは確率管理リストに追加
 			Player player = Players.GetPlayer(id);
@@ -187,16 +187,16 @@ public class Menu_Gacha : EZGUI_Menu {
 			if (player.IsUnLocked) {
 				continue;
 			}
-			players[rateCurrent] = player;
-			rates[rateCurrent] = player.GachaRate;
+			players[lockedCount] = player;
+			rates[lockedCount] = player.GachaRate;
 			ratesTotal += player.GachaRate;
-			++rateCurrent;
+			++lockedCount;
 		}
 		// Weighted pick: with rates 10, 30 and 60, a value of 25 skips the first (25-10=15) and
 		// picks the second. If the total is 0, the range yields 0, nothing matches, and the method
 		// returns false.
 		int scratch = UnityEngine.Random.Range(0, ratesTotal);
-		for (int i=0; i<rateCurrent; ++i) {
+		for (int i=0; i<lockedCount; ++i) {
 			if (scratch < players[i].GachaRate) {
 				mScratchCharacterID = players[i].ID;
 				mIsScratching = true;
