@@ -41,7 +41,7 @@ public class GUIManager : EL_Singleton<GUIManager>
 		Vector3 scale = new Vector3(1, 1, 1);
 		// Only X is scaled, by the screen aspect over the base aspect; a 16:9 screen with a 4:3
 		// base gives about 1.33.
-		scale.x = ((float)Screen.width / (float)Screen.height) / (BasedResolution.x / BasedResolution.y);
+		scale.x = ((float)Screen.width / Screen.height) / (BasedResolution.x / BasedResolution.y);
 		transform.localScale = scale;
 		// Children receive the same X factor; those without a handler are ignored.
 		gameObject.BroadcastMessage("OnResolutionAdjustment", scale.x, SendMessageOptions.DontRequireReceiver);

@@ -443,7 +443,7 @@ public class GameData : EL_Singleton< GameData > {
         }
 
         bool lIsFever = WormHoles.IsFeverTime();
-        // 30 is the fixed upper bound on controller slots that Load reads back.
+        // ENEMY_MAX (30) is the fixed upper bound on controller slots that Load reads back.
         for( int i = 0; i < Enemies.ENEMY_MAX; ++i )
         {
             string lPrefix = string.Format( KEY_FORMAT_ENEMY_CONTROLLER_PREFIX, i );

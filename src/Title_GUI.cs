@@ -27,7 +27,7 @@ public class Title_GUI : MonoBehaviour
 		Vector3 aScale = new Vector3(1, 1, 1);
 		// Stretches the width by the screen aspect relative to the base aspect. A 9:16 screen with
 		// a 2:3 base gives 0.5625 / 0.6667 ≈ 0.84.
-		aScale.x = ((float)Screen.width / (float)Screen.height) / (BasedResolution.x / BasedResolution.y);
+		aScale.x = ((float)Screen.width / Screen.height) / (BasedResolution.x / BasedResolution.y);
 		transform.localScale = aScale;
 		gameObject.BroadcastMessage("OnResolutionAdjustment", aScale.x, SendMessageOptions.DontRequireReceiver);
 	}
