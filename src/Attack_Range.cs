@@ -42,8 +42,7 @@ public class Attack_Range : Attack {
 
 		// 一定時間が経過したら、破棄する.
 		if( mElapsedSeconds >= BurningSeconds ) {
-			// Never destroyed when BurningSeconds is 0 or less? No: the check is >=, so it is
-			// destroyed on the first Update.
+			// The check is >=, so with BurningSeconds 0 or less it is destroyed on the first Update.
 			Destroy();
 		}
 	}
